@@ -159,8 +159,7 @@ public class Ball : MonoBehaviour
         dir = new Vector3(xx - transform.position.x, 0, zz - transform.position.z);
         dir.Normalize();
         setAcceleration(dir.x * power, (header ? 0 : 15) + (overGoal ? 10 : 0), dir.z * power);
-		// Volume takes the scaled power, so a shot of power 1 passes 30.
-		Game.PlayRecordableAudioClip (audioClipBallKick, Vector3.zero, power);
+		Game.PlayRecordableAudioClip (audioClipBallKick, Vector3.zero, powerOriginal);
     }
 
     public void passTo(float xx, float zz, float power, bool toHead = false, bool playSound = true)
@@ -262,7 +261,7 @@ public class Ball : MonoBehaviour
 		Color trailColor = Color.Lerp (trail.material.color, trailTargetColor, 0.08f);
 		// Trail fades out after the ball has been out for 0.75 s; otherwise alpha rises with
 		// speed, reaching 0 at 2 and full at 22.
-		if (game.out_ != Game.Team.NotSet && game.timer > 0.75f)
+		if (game.out_ != 0 && game.timer > 0.75f)
 		{
 			trail.material.color = new Color(trailColor.r, trailColor.g, trailColor.b, 0);
 		}

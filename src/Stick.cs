@@ -454,9 +454,7 @@ public class Stick : MonoBehaviour
 			yGrass -= divot;
 			if (trip == 1) {
 				if (timer <= 0.5f) {
-					// Divisor 0.4 with a 0.5 s window carries the sine past PI, so the body dips
-					// below ground before settling.
-					float ang = timer  / 0.4f * Mathf.PI;
+					float ang = timer  / 0.5f * Mathf.PI;
 					float maxjump=1.5f;
 					pos3d.y = Mathf.Sin (ang) * maxjump;
 				} else if (Mathf.Abs(pos3d.y - yGrass)>0.25f) {

@@ -1,0 +1,159 @@
+// Stand-in for Unity's Animator, plain: the named state that Play or SetTrigger makes current, its time,
+// parameters, and animation events (AddEvent is the stand-in's own, standing for events placed on clips).
+// "Stand", "Run" and "Walk" loop; every other state ends after a 1 s clip and the animator returns to "Stand".
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal string stateName;
+        internal float time;
+        internal float clipLength;
+        internal bool loops;
+
+        /// <summary>True for the state's name, or the name with its layer in front ("Base Layer.Run").</summary>
+        public bool IsName(string name)
+        {
+            return name == stateName || name == "Base Layer." + stateName;
+        }
+
+        public float normalizedTime { get { return time / clipLength; } }
+        public float length { get { return clipLength; } }
+        public bool loop { get { return loops; } }
+        public int shortNameHash { get { return Animator.StringToHash(stateName); } }
+    }
+
+    public class Animator : Behaviour
+    {
+        internal const string DefaultState = "Stand";
+        const float ClipLength = 1f;
+
+        [Serializable]
+        internal sealed class AnimEvent
+        {
+            public string stateName;
+            public float time;
+            public string methodName;
+        }
+
+        public Avatar avatar;
+        public float speed = 1f;
+        List<AnimEvent> events = new List<AnimEvent>();
+        [NonSerialized] string m_State = DefaultState;
+        [NonSerialized] float m_StateTime;
+        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        static bool Loops(string state) { return state == "Stand" || state == "Run" || state == "Walk"; }
+
+        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
+
+        /// <summary>Stand-in's own: calls methodName on this object's scripts when stateName passes time (seconds), as Unity's AnimationEvent does.</summary>
+        public void AddEvent(string stateName, float time, string methodName)
+        {
+            events.Add(new AnimEvent { stateName = stateName, time = time, methodName = methodName });
+        }
+
+        /// <summary>Makes the state current; the state already playing goes on unless a normalizedTime is given.</summary>
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            if (float.IsNegativeInfinity(normalizedTime))
+            {
+                if (m_State == stateName) return;
+                normalizedTime = 0f;
+            }
+            m_State = stateName;
+            m_StateTime = normalizedTime * ClipLength;
+        }
+
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            if (m_State != name)
+            {
+                m_State = name;
+                m_StateTime = 0f;
+            }
+            parameters[name] = false; // consumed by the transition
+        }
+
+        public void ResetTrigger(string name) { parameters[name] = false; }
+
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
+
+        /// <summary>Back to the default state with parameters cleared.</summary>
+        public void Rebind()
+        {
+            m_State = DefaultState;
+            m_StateTime = 0f;
+            parameters.Clear();
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { stateName = m_State, time = m_StateTime, clipLength = ClipLength, loops = Loops(m_State) };
+        }
+
+        internal void Step(float dt)
+        {
+            float before = m_StateTime;
+            float after = before + dt * speed;
+            string state = m_State;
+            m_StateTime = after;
+            foreach (AnimEvent e in events.ToArray())
+            {
+                if (e.stateName != state) continue;
+                if (Loops(state))
+                {
+                    // looping clip: the event fires each time the loop passes it
+                    float t0 = before % ClipLength, span = after - before;
+                    float d = e.time - t0;
+                    if (d < 0) d += ClipLength;
+                    if (d < span) FireEvent(e);
+                }
+                else if (e.time >= before && e.time < after)
+                {
+                    FireEvent(e);
+                }
+                if (destroyed || m_State != state) return;
+            }
+            if (!Loops(m_State) && m_StateTime >= ClipLength)
+            {
+                m_State = DefaultState;
+                m_StateTime = 0f;
+            }
+        }
+
+        void FireEvent(AnimEvent e)
+        {
+            foreach (Component c in gameObject.components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && !mb.destroyed && mb.awoken) Host.Call(mb, e.methodName);
+            }
+        }
+
+        /// <summary>Advances every enabled animator on an active object.</summary>
+        internal static void StepAll(float dt)
+        {
+            List<Animator> list = new List<Animator>();
+            foreach (GameObject go in Host.objects)
+            {
+                if (go.destroyed || !go.activeInHierarchy) continue;
+                foreach (Component c in go.components)
+                {
+                    Animator a = c as Animator;
+                    if (a != null && !a.destroyed && a.enabled) list.Add(a);
+                }
+            }
+            foreach (Animator a in list)
+                if (!a.destroyed && a.enabled && a.gameObject.activeInHierarchy) a.Step(dt);
+        }
+    }
+}
