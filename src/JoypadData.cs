@@ -160,10 +160,10 @@ public class JoypadData
             stickFinger = -1;
     }
 
-    // The on-screen stick's radius in pixels: a tenth of the screen height.
-    static float StickRadius()
+    // The on-screen stick's radius in pixels: half its back's width.
+    float StickRadius()
     {
-        return Screen.height * 0.1f;
+        return joypadVisuals.joyBack.GetComponent<RectTransform>().rect.width * 0.5f;
     }
 
     void ShowOnScreenControls(Vector2 newJoy)

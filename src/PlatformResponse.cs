@@ -5,7 +5,6 @@
 public class PlatformResponse
 {
     public const string STATUS_NO_UPDATE = "NO_UPDATE";
-    public const string STATUS_UPDATE_AVAILABLE = "UPDATE_AVAILABLE";
 
     [System.Serializable]
     public class PlatformVersion

@@ -113,7 +113,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     /// </summary>
     public List<SeasonTableRow> getTable(SeasonDefinition def)
     {
-        return Ranked(Load(def));
+        return rankTable(Load(def).table);
     }
 
     /// <summary>
@@ -213,7 +213,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         int n = def.teams.Length;
         if (round >= GroupRounds(def))
         {
-            List<SeasonTableRow> table = Ranked(season);
+            List<SeasonTableRow> table = rankTable(season.table);
             matches.Add(new int[] { table[0].team, table[1].team });
             return matches;
         }
@@ -231,9 +231,13 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         return def.teams[(position - 1 + round) % (def.teams.Length - 1) + 1];
     }
 
-    List<SeasonTableRow> Ranked(Season season)
+    /// <summary>
+    /// Rows ranked by points, then goal difference, then goals scored; rows equal in all three
+    /// keep their order.
+    /// </summary>
+    public static List<SeasonTableRow> rankTable(IEnumerable<SeasonTableRow> table)
     {
-        return season.table
+        return table
             .OrderByDescending(x => x.points)
             .ThenByDescending(x => x.GoalDifference)
             .ThenByDescending(x => x.goalsFor)
@@ -242,7 +246,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 
     int Place(Season season, int team)
     {
-        return Ranked(season).FindIndex(x => x.team == team) + 1;
+        return rankTable(season.table).FindIndex(x => x.team == team) + 1;
     }
 
     int Rank(SeasonDefinition def, Season season, int team)

@@ -9,20 +9,12 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string stateName;
-        internal float time;
-        internal float clipLength;
-        internal bool loops;
 
         /// <summary>True for the state's name, or the name with its layer in front ("Base Layer.Run").</summary>
         public bool IsName(string name)
         {
             return name == stateName || name == "Base Layer." + stateName;
         }
-
-        public float normalizedTime { get { return time / clipLength; } }
-        public float length { get { return clipLength; } }
-        public bool loop { get { return loops; } }
-        public int shortNameHash { get { return Animator.StringToHash(stateName); } }
     }
 
     public class Animator : Behaviour
@@ -46,8 +38,6 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         static bool Loops(string state) { return state == "Stand" || state == "Run" || state == "Walk"; }
-
-        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
 
         /// <summary>Stand-in's own: calls methodName on this object's scripts when stateName passes time (seconds), as Unity's AnimationEvent does.</summary>
         public void AddEvent(string stateName, float time, string methodName)
@@ -81,11 +71,8 @@ namespace UnityEngine
         public void ResetTrigger(string name) { parameters[name] = false; }
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
 
         /// <summary>Back to the default state with parameters cleared.</summary>
         public void Rebind()
@@ -97,7 +84,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { stateName = m_State, time = m_StateTime, clipLength = ClipLength, loops = Loops(m_State) };
+            return new AnimatorStateInfo { stateName = m_State };
         }
 
         internal void Step(float dt)
@@ -132,27 +119,19 @@ namespace UnityEngine
 
         void FireEvent(AnimEvent e)
         {
+            bool received = false;
             foreach (Component c in gameObject.components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && !mb.destroyed && mb.awoken) Host.Call(mb, e.methodName);
+                if (mb != null && !mb.destroyed && mb.awoken && Host.Call(mb, e.methodName)) received = true;
             }
+            if (!received) Debug.LogError("AnimationEvent '" + e.methodName + "' on animation '" + e.stateName + "' has no receiver! Are you missing a component?");
         }
 
         /// <summary>Advances every enabled animator on an active object.</summary>
         internal static void StepAll(float dt)
         {
-            List<Animator> list = new List<Animator>();
-            foreach (GameObject go in Host.objects)
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    Animator a = c as Animator;
-                    if (a != null && !a.destroyed && a.enabled) list.Add(a);
-                }
-            }
-            foreach (Animator a in list)
+            foreach (Animator a in Host.animators.ToArray())
                 if (!a.destroyed && a.enabled && a.gameObject.activeInHierarchy) a.Step(dt);
         }
     }

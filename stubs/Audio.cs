@@ -21,9 +21,6 @@ namespace UnityEngine
         }
 
         public float length { get { return m_Frequency == 0 ? 0f : (float)m_Samples / m_Frequency; } }
-        public int samples { get { return m_Samples; } }
-        public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
     }
 
     public class AudioSource : Behaviour
@@ -32,7 +29,7 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
+        /// <summary>Starts playing when the source is enabled on an active object (if it has a clip).</summary>
         public bool playOnAwake = true;
         [NonSerialized] bool m_Playing;
         [NonSerialized] float m_StartRealtime;
@@ -66,8 +63,6 @@ namespace UnityEngine
         }
 
         public void Stop() { m_Playing = false; }
-
-        public void Pause() { m_Playing = false; }
 
         /// <summary>As in Unity: a temporary "One shot audio" object plays the clip and is destroyed when it is over.</summary>
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
@@ -21,8 +20,6 @@ namespace UnityEngine.Events
         }
 
         public void RemoveAllListeners() { listeners.Clear(); }
-
-        public int GetPersistentEventCount() { return listeners.Count; }
 
         /// <summary>A copy whose listeners on Unity objects are rebuilt on the objects remap gives.</summary>
         internal UnityEventBase CloneRemapped(Func<Object, Object> remap)
@@ -71,17 +68,6 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (Delegate d in listeners.ToArray()) ((UnityAction)d)();
-        }
-    }
-
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (Delegate d in listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
         }
     }
 }

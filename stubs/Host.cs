@@ -16,10 +16,33 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         internal static string pendingLevel;
 
+        // the components the frame loop visits, kept apart so a frame need not walk every object
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+        internal static readonly List<BoxCollider> boxes = new List<BoxCollider>();
+        internal static readonly List<Animator> animators = new List<Animator>();
+
         internal static void Register(GameObject go)
         {
             go.registered = true;
             objects.Add(go);
+            foreach (Component c in go.components) Track(c);
+        }
+
+        internal static void Track(Component c)
+        {
+            if (c is MonoBehaviour) behaviours.Add((MonoBehaviour)c);
+            else if (c is Rigidbody) bodies.Add((Rigidbody)c);
+            else if (c is BoxCollider) boxes.Add((BoxCollider)c);
+            else if (c is Animator) animators.Add((Animator)c);
+        }
+
+        static void Untrack(Component c)
+        {
+            if (c is MonoBehaviour) behaviours.Remove((MonoBehaviour)c);
+            else if (c is Rigidbody) bodies.Remove((Rigidbody)c);
+            else if (c is BoxCollider) boxes.Remove((BoxCollider)c);
+            else if (c is Animator) animators.Remove((Animator)c);
         }
 
         /// <summary>Set by Application.Quit().</summary>
@@ -55,7 +78,6 @@ namespace UnityEngine
             if (Time.timeScale > 0f)
             {
                 Time.inFixedStep = true;
-                Time.fixedTime += Time.fixedDeltaTime;
                 try
                 {
                     Broadcast("FixedUpdate");
@@ -91,6 +113,10 @@ namespace UnityEngine
                 go.registered = false;
             }
             objects.Clear();
+            behaviours.Clear();
+            bodies.Clear();
+            boxes.Clear();
+            animators.Clear();
             pendingDestroys.Clear();
             pendingLevel = null;
             Application.loadedLevelName = string.Empty;
@@ -119,7 +145,6 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && ReferenceEquals(go.transform.parent, null) && !go.keepOnLoad) DestroyNow(go);
             Application.loadedLevelName = name;
-            Time.timeSinceLevelLoadStart = Time.time;
             build();
         }
 
@@ -182,15 +207,8 @@ namespace UnityEngine
         static List<MonoBehaviour> LiveBehaviours(bool startedOnly)
         {
             List<MonoBehaviour> list = new List<MonoBehaviour>();
-            foreach (GameObject go in objects)
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    MonoBehaviour mb = c as MonoBehaviour;
-                    if (mb != null && !mb.destroyed && mb.enabled && mb.awoken && (!startedOnly || mb.started)) list.Add(mb);
-                }
-            }
+            foreach (MonoBehaviour mb in behaviours)
+                if (!mb.destroyed && mb.enabled && mb.awoken && (!startedOnly || mb.started) && mb.gameObject.activeInHierarchy) list.Add(mb);
             return list;
         }
 
@@ -222,18 +240,13 @@ namespace UnityEngine
 
         static void TickCoroutines()
         {
-            foreach (GameObject go in objects.ToArray())
+            foreach (MonoBehaviour mb in behaviours.ToArray())
             {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components.ToArray())
+                if (mb.coroutines.Count == 0) continue;
+                foreach (Coroutine co in mb.coroutines.ToArray())
                 {
-                    MonoBehaviour mb = c as MonoBehaviour;
-                    if (mb == null || mb.destroyed) continue;
-                    foreach (Coroutine co in mb.coroutines.ToArray())
-                    {
-                        if (mb.destroyed || !go.activeInHierarchy) break;
-                        co.Tick();
-                    }
+                    if (mb.destroyed || !mb.gameObject.activeInHierarchy) break;
+                    co.Tick();
                 }
             }
         }
@@ -264,6 +277,7 @@ namespace UnityEngine
 
         internal static void WakeComponent(Component c)
         {
+            PlayOnAwake(c);
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb == null || mb.destroyed) return;
             if (!mb.awoken)
@@ -290,8 +304,15 @@ namespace UnityEngine
             }
         }
 
+        static void PlayOnAwake(Component c)
+        {
+            AudioSource source = c as AudioSource;
+            if (source != null && source.enabled && source.playOnAwake && source.clip != null) source.Play();
+        }
+
         internal static void OnBehaviourEnabled(Behaviour b)
         {
+            PlayOnAwake(b);
             MonoBehaviour mb = b as MonoBehaviour;
             if (mb != null && mb.awoken) Call(mb, "OnEnable");
         }
@@ -345,6 +366,7 @@ namespace UnityEngine
                             if (mb.awoken && !mb.destroyed) Call(mb, "OnDestroy");
                         }
                         c.destroyed = true;
+                        Untrack(c);
                     }
                     g.destroyed = true;
                     g.registered = false;
@@ -365,6 +387,7 @@ namespace UnityEngine
                     if (mb.awoken) Call(mb, "OnDestroy");
                 }
                 comp.destroyed = true;
+                Untrack(comp);
                 comp.gameObject.components.Remove(comp);
                 return;
             }
@@ -384,17 +407,12 @@ namespace UnityEngine
         static float m_TimeScale = 1f;
         static float m_DeltaTime = Step;
         internal static bool inFixedStep;
-        internal static float timeSinceLevelLoadStart;
 
         /// <summary>Game time in seconds (scaled by timeScale).</summary>
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         /// <summary>Advances 1/60 s each frame whatever the timeScale, so every run is repeatable.</summary>
         public static float realtimeSinceStartup { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedTime { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - timeSinceLevelLoadStart; } }
-        public static int frameCount { get { return Host.frameCount; } }
 
         /// <summary>The frame's 1/60 s scaled by timeScale; inside FixedUpdate the fixed step.</summary>
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : m_DeltaTime; } }
@@ -413,7 +431,6 @@ namespace UnityEngine
             m_DeltaTime = Step * m_TimeScale;
             time += m_DeltaTime;
             unscaledDeltaTime = Step;
-            unscaledTime += Step;
             realtimeSinceStartup += Step;
         }
 
@@ -422,11 +439,8 @@ namespace UnityEngine
             m_TimeScale = 1f;
             m_DeltaTime = Step;
             time = 0f;
-            unscaledTime = 0f;
             realtimeSinceStartup = 0f;
             unscaledDeltaTime = Step;
-            fixedTime = 0f;
-            timeSinceLevelLoadStart = 0f;
             inFixedStep = false;
         }
     }

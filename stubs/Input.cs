@@ -216,9 +216,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -254,11 +251,9 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         public static Touch[] touches { get { return (Touch[])m_Touches.Clone(); } }
         public static int touchCount { get { return m_Touches.Length; } }
-        public static Touch GetTouch(int index) { return m_Touches[index]; }
 
         public static string[] GetJoystickNames() { return (string[])m_JoystickNames.Clone(); }
 

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     internal static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool place = false, Vector3 position = default(Vector3), Quaternion rotation = default(Quaternion))
+        internal static Object Clone(Object original)
         {
             if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject;
@@ -36,12 +36,6 @@ namespace UnityEngine
                 root.transform.localPosition = srcGo.transform.position;
                 root.transform.localRotation = srcGo.transform.rotation;
                 root.transform.localScale = srcGo.transform.lossyScale;
-            }
-            if (!ReferenceEquals(parent, null)) root.transform.SetParent(parent, false);
-            if (place)
-            {
-                root.transform.position = position;
-                root.transform.rotation = rotation;
             }
             foreach (GameObject go in all) Host.Register(go);
             if (root.activeInHierarchy) Host.Activate(root);

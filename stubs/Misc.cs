@@ -20,7 +20,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Out.WriteLine(message ?? "Null"); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogException(Exception exception) { Console.Out.WriteLine(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace); }
     }
 
@@ -31,7 +30,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Text = text; }
 
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(m_Text); } }
     }
 
     public static class Resources
@@ -42,9 +40,7 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path) { return Load(path, typeof(TextAsset)); }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type systemTypeInstance)
         {
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
@@ -66,10 +62,9 @@ namespace UnityEngine
     /// <summary>Unity's JsonUtility on System.Text.Json: fields only (no properties), Unity objects left out, enums as numbers.</summary>
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions options = MakeOptions(false);
-        static readonly JsonSerializerOptions prettyOptions = MakeOptions(true);
+        static readonly JsonSerializerOptions options = MakeOptions();
 
-        static JsonSerializerOptions MakeOptions(bool pretty)
+        static JsonSerializerOptions MakeOptions()
         {
             DefaultJsonTypeInfoResolver resolver = new DefaultJsonTypeInfoResolver();
             resolver.Modifiers.Add(info =>
@@ -83,19 +78,15 @@ namespace UnityEngine
                         info.Properties.RemoveAt(i);
                 }
             });
-            return new JsonSerializerOptions { IncludeFields = true, WriteIndented = pretty, TypeInfoResolver = resolver };
+            return new JsonSerializerOptions { IncludeFields = true, TypeInfoResolver = resolver };
         }
 
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
 
-        public static object FromJson(string json, Type type) { return JsonSerializer.Deserialize(json, type, options); }
-
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return string.Empty;
-            return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? prettyOptions : options);
+            return JsonSerializer.Serialize(obj, obj.GetType(), options);
         }
 
         /// <summary>Sets the public fields named in the JSON; the others keep their values.</summary>
@@ -115,7 +106,7 @@ namespace UnityEngine
     }
 
     /// <summary>Unity's WWW: file:// URLs read from disk, http(s):// fetched by HttpClient off the main thread.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient http = new HttpClient();
         readonly string m_Url;
@@ -163,17 +154,13 @@ namespace UnityEngine
 
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
-        public string url { get { return m_Url; } }
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
         /// <summary>null when the load worked.</summary>
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
         public string text { get { return m_Done && m_Bytes != null ? Encoding.UTF8.GetString(m_Bytes) : string.Empty; } }
 
         public override bool keepWaiting { get { return !m_Done; } }
-
-        public void Dispose() { }
     }
 
     public static class QualitySettings

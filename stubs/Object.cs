@@ -66,34 +66,23 @@ namespace UnityEngine
             go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        /// <summary>Every object of that type in the scene that is active (components on active objects); assets are not looked at.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Cloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
+            List<T> found = new List<T>();
             foreach (GameObject go in Host.objects)
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
+                if (go is T) found.Add((T)(Object)go);
                 foreach (Component c in go.components)
-                    if (c is T && (!(c is Behaviour) || ((Behaviour)c).enabled)) return (T)(Object)c;
+                    if (!c.destroyed && c is T) found.Add((T)(Object)c);
             }
-            return null;
+            return found.ToArray();
         }
+
+        public static Object Instantiate(Object original) { return Cloner.Clone(original); }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
     }
 
     public sealed class GameObject : Object
@@ -103,8 +92,6 @@ namespace UnityEngine
         [NonSerialized] internal bool registered;
         internal bool activeSelfFlag = true;
         Transform m_Transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, true) { }
 
@@ -179,7 +166,11 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             Component c = AddComponentSilently(componentType);
-            if (registered && activeInHierarchy) Host.WakeComponent(c);
+            if (registered)
+            {
+                Host.Track(c);
+                if (activeInHierarchy) Host.WakeComponent(c);
+            }
             return c;
         }
 
@@ -209,14 +200,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> list = new List<T>();
-            foreach (Component c in components)
-                if (!c.destroyed && c is T) list.Add((T)(object)c);
-            return list.ToArray();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_Transform.GetComponentInChildren<T>(includeInactive); }
@@ -265,7 +248,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             List<T> found = transform.CollectInChildren<T>(includeInactive, true);
@@ -303,8 +285,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -17,8 +17,6 @@ namespace UnityEngine
     public class PhysicMaterial : Object
     {
         public float bounciness;
-        public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
 
         public PhysicMaterial() { name = string.Empty; }
         public PhysicMaterial(string name) { this.name = name; }
@@ -27,7 +25,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         bool m_Enabled = true;
-        public bool isTrigger;
         PhysicMaterial m_Material;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
@@ -44,8 +41,6 @@ namespace UnityEngine
             }
             set { m_Material = value; }
         }
-
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         internal float Bounciness { get { return m_Material == null ? 0f : m_Material.bounciness; } }
     }
@@ -71,41 +66,70 @@ namespace UnityEngine
     {
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
+    }
 
-        /// <summary>Closest point of the box to p (world), and whether p is inside; uses the box's full world transform.</summary>
+    /// <summary>A box collider's world placement, taken once per physics step (rotation and scale of the whole hierarchy).</summary>
+    internal struct BoxShape
+    {
+        internal BoxCollider box;
+        Vector3 pos;
+        Quaternion rot;
+        Quaternion inv;
+        Vector3 scale;
+        Vector3 half;
+
+        internal BoxShape(BoxCollider box)
+        {
+            this.box = box;
+            Transform t = box.transform;
+            pos = t.position;
+            rot = t.rotation;
+            inv = Quaternion.Inverse(rot);
+            scale = t.lossyScale;
+            half = box.size * 0.5f;
+        }
+
+        Vector3 ToLocal(Vector3 p)
+        {
+            Vector3 v = inv * (p - pos);
+            return new Vector3(Div(v.x, scale.x), Div(v.y, scale.y), Div(v.z, scale.z)) - box.center;
+        }
+
+        Vector3 ToWorld(Vector3 l) { return pos + rot * Vector3.Scale(scale, l + box.center); }
+
+        static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
+
+        /// <summary>Closest point of the box to p (world), and whether p is inside (then the normal of the nearest face).</summary>
         internal Vector3 ClosestPoint(Vector3 p, out bool inside, out Vector3 insideNormal)
         {
-            Vector3 local = transform.InverseTransformPoint(p) - center;
-            Vector3 h = size * 0.5f;
+            Vector3 local = ToLocal(p);
+            Vector3 h = half;
             Vector3 c = new Vector3(Mathf.Clamp(local.x, -h.x, h.x), Mathf.Clamp(local.y, -h.y, h.y), Mathf.Clamp(local.z, -h.z, h.z));
             inside = c == local;
             insideNormal = Vector3.zero;
             if (inside)
             {
                 // push out through the nearest face, measured in world units
-                Vector3 s = transform.lossyScale;
-                float dx = (h.x - Math.Abs(local.x)) * Math.Abs(s.x);
-                float dy = (h.y - Math.Abs(local.y)) * Math.Abs(s.y);
-                float dz = (h.z - Math.Abs(local.z)) * Math.Abs(s.z);
+                float dx = (h.x - Math.Abs(local.x)) * Math.Abs(scale.x);
+                float dy = (h.y - Math.Abs(local.y)) * Math.Abs(scale.y);
+                float dz = (h.z - Math.Abs(local.z)) * Math.Abs(scale.z);
                 Vector3 axis;
                 if (dx <= dy && dx <= dz) { c.x = local.x >= 0 ? h.x : -h.x; axis = new Vector3(local.x >= 0 ? 1 : -1, 0, 0); }
                 else if (dy <= dz) { c.y = local.y >= 0 ? h.y : -h.y; axis = new Vector3(0, local.y >= 0 ? 1 : -1, 0); }
                 else { c.z = local.z >= 0 ? h.z : -h.z; axis = new Vector3(0, 0, local.z >= 0 ? 1 : -1); }
-                insideNormal = transform.TransformDirection(axis).normalized;
+                insideNormal = (rot * axis).normalized;
             }
-            return transform.TransformPoint(c + center);
+            return ToWorld(c);
         }
 
         /// <summary>Ray against the box in its local space (slab test); distance in world units.</summary>
         internal bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
         {
             hit = new RaycastHit();
-            Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
-            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - center - o;
-            Vector3 h = size * 0.5f;
+            Vector3 o = ToLocal(ray.origin);
+            Vector3 d = ToLocal(ray.origin + ray.direction) - o;
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            int axisHit = -1;
-            float[] oo = { o.x, o.y, o.z }, dd = { d.x, d.y, d.z }, hh = { h.x, h.y, h.z };
+            float[] oo = { o.x, o.y, o.z }, dd = { d.x, d.y, d.z }, hh = { half.x, half.y, half.z };
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(dd[i]) < 1e-12f)
@@ -116,22 +140,16 @@ namespace UnityEngine
                 float t1 = (-hh[i] - oo[i]) / dd[i];
                 float t2 = (hh[i] - oo[i]) / dd[i];
                 if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                if (t1 > tMin) { tMin = t1; axisHit = i; }
+                if (t1 > tMin) tMin = t1;
                 if (t2 < tMax) tMax = t2;
                 if (tMin > tMax) return false;
             }
             if (tMax < 0) return false;
             float t = tMin >= 0 ? tMin : 0f;
             if (t > maxDistance) return false;
-            Vector3 localPoint = o + d * t;
-            Vector3 n = Vector3.zero;
-            if (axisHit == 0) n.x = -Math.Sign(dd[0]);
-            if (axisHit == 1) n.y = -Math.Sign(dd[1]);
-            if (axisHit == 2) n.z = -Math.Sign(dd[2]);
-            hit.point = transform.TransformPoint(localPoint + center);
-            hit.normal = transform.TransformDirection(n).normalized;
+            hit.point = ToWorld(o + d * t);
             hit.distance = (hit.point - ray.origin).magnitude;
-            hit.collider = this;
+            hit.collider = box;
             return true;
         }
     }
@@ -150,7 +168,6 @@ namespace UnityEngine
         [NonSerialized] internal Vector3 pendingAngular;
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -181,20 +198,10 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint
-    {
-        public Vector3 point;
-        public Vector3 normal;
-        public Collider thisCollider;
-        public Collider otherCollider;
-    }
-
     public class Collision
     {
         public Collider collider;
-        public Rigidbody rigidbody;
         public Vector3 relativeVelocity;
-        public ContactPoint[] contacts;
 
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
@@ -203,19 +210,17 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
         public Collider collider;
 
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-        static HashSet<KeyValuePair<SphereCollider, BoxCollider>> touching = new HashSet<KeyValuePair<SphereCollider, BoxCollider>>();
+        static HashSet<(SphereCollider, BoxCollider)> touching = new HashSet<(SphereCollider, BoxCollider)>(PairComparer.Instance);
 
         internal static void ResetState() { touching.Clear(); }
 
@@ -226,7 +231,7 @@ namespace UnityEngine
         {
             hitInfo = new RaycastHit();
             bool any = false;
-            foreach (BoxCollider box in Colliders<BoxCollider>())
+            foreach (BoxShape box in ActiveBoxes())
             {
                 RaycastHit h;
                 if (box.Raycast(ray, maxDistance, out h) && (!any || h.distance < hitInfo.distance))
@@ -238,20 +243,11 @@ namespace UnityEngine
             return any;
         }
 
-        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h); }
-
-        static List<T> Colliders<T>() where T : Collider
+        static List<BoxShape> ActiveBoxes()
         {
-            List<T> list = new List<T>();
-            foreach (GameObject go in Host.objects)
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    T col = c as T;
-                    if (col != null && !col.destroyed && col.enabled && !col.isTrigger) list.Add(col);
-                }
-            }
+            List<BoxShape> list = new List<BoxShape>();
+            foreach (BoxCollider box in Host.boxes)
+                if (!box.destroyed && box.enabled && box.gameObject.activeInHierarchy) list.Add(new BoxShape(box));
             return list;
         }
 
@@ -259,23 +255,25 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             List<Rigidbody> bodies = new List<Rigidbody>();
-            foreach (GameObject go in Host.objects)
+            foreach (Rigidbody rb in Host.bodies)
             {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    Rigidbody rb = c as Rigidbody;
-                    if (rb != null && !rb.destroyed) bodies.Add(rb);
-                }
-            }
-            foreach (Rigidbody rb in bodies)
-            {
+                if (rb.destroyed) continue;
                 if (rb.isKinematic)
                 {
                     rb.pendingVelocity = Vector3.zero;
                     rb.pendingAngular = Vector3.zero;
                     continue;
                 }
+                if (rb.gameObject.activeInHierarchy) bodies.Add(rb);
+            }
+            // each body moves in world space on its own (as a ragdoll's bones do), so new poses are worked
+            // out from where every body is now and written parents first
+            Dictionary<Rigidbody, int> depth = new Dictionary<Rigidbody, int>();
+            foreach (Rigidbody rb in bodies) depth[rb] = Depth(rb.transform);
+            bodies.Sort((a, b) => depth[a].CompareTo(depth[b]));
+            List<KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>>> poses = new List<KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>>>();
+            foreach (Rigidbody rb in bodies)
+            {
                 rb.velocity += rb.pendingVelocity;
                 rb.angularVelocity += rb.pendingAngular;
                 rb.pendingVelocity = Vector3.zero;
@@ -285,32 +283,54 @@ namespace UnityEngine
                 rb.angularVelocity *= 1f / (1f + rb.angularDrag * dt);
                 float w = rb.angularVelocity.magnitude;
                 if (w > rb.maxAngularVelocity) { rb.angularVelocity *= rb.maxAngularVelocity / w; w = rb.maxAngularVelocity; }
-                rb.transform.position = rb.transform.position + rb.velocity * dt;
-                if (w > 0f)
-                    rb.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity / w) * rb.transform.rotation;
+                Vector3 pos = rb.transform.position + rb.velocity * dt;
+                Quaternion rot = rb.transform.rotation;
+                if (w > 0f) rot = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity / w) * rot;
+                poses.Add(new KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>>(rb, new KeyValuePair<Vector3, Quaternion>(pos, rot)));
+            }
+            foreach (KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>> p in poses)
+            {
+                p.Key.transform.position = p.Value.Key;
+                p.Key.transform.rotation = p.Value.Value;
             }
             Contacts(bodies);
         }
 
+        sealed class PairComparer : IEqualityComparer<(SphereCollider, BoxCollider)>
+        {
+            internal static readonly PairComparer Instance = new PairComparer();
+            public bool Equals((SphereCollider, BoxCollider) a, (SphereCollider, BoxCollider) b) { return ReferenceEquals(a.Item1, b.Item1) && ReferenceEquals(a.Item2, b.Item2); }
+            public int GetHashCode((SphereCollider, BoxCollider) p) { return p.Item1.GetInstanceID() * 31 + p.Item2.GetInstanceID(); }
+        }
+
+        static int Depth(Transform t)
+        {
+            int d = 0;
+            for (Transform p = t.parent; !ReferenceEquals(p, null); p = p.parent) d++;
+            return d;
+        }
+
         static void Contacts(List<Rigidbody> bodies)
         {
-            List<BoxCollider> boxes = Colliders<BoxCollider>();
-            HashSet<KeyValuePair<SphereCollider, BoxCollider>> now = new HashSet<KeyValuePair<SphereCollider, BoxCollider>>();
+            List<BoxShape> boxes = ActiveBoxes();
+            HashSet<(SphereCollider, BoxCollider)> now = new HashSet<(SphereCollider, BoxCollider)>(PairComparer.Instance);
             foreach (Rigidbody rb in bodies)
             {
                 if (rb.isKinematic || rb.destroyed) continue;
-                foreach (SphereCollider sphere in rb.gameObject.GetComponents<SphereCollider>())
+                foreach (Component comp in rb.gameObject.components.ToArray())
                 {
-                    if (!sphere.enabled || sphere.isTrigger) continue;
-                    foreach (BoxCollider box in boxes)
+                    SphereCollider sphere = comp as SphereCollider;
+                    if (sphere == null || sphere.destroyed || !sphere.enabled) continue;
+                    Vector3 c = sphere.WorldCenter;
+                    float r = sphere.WorldRadius;
+                    foreach (BoxShape shape in boxes)
                     {
+                        BoxCollider box = shape.box;
                         if (box.destroyed || box.gameObject == rb.gameObject || !box.gameObject.activeInHierarchy) continue;
                         if (rb.destroyed || !rb.gameObject.activeInHierarchy) break;
-                        Vector3 c = sphere.WorldCenter;
-                        float r = sphere.WorldRadius;
                         bool inside;
                         Vector3 insideNormal;
-                        Vector3 p = box.ClosestPoint(c, out inside, out insideNormal);
+                        Vector3 p = shape.ClosestPoint(c, out inside, out insideNormal);
                         Vector3 n;
                         float depth;
                         if (inside)
@@ -326,19 +346,18 @@ namespace UnityEngine
                             n = dist > 1e-6f ? d / dist : Vector3.up;
                             depth = r - dist;
                         }
-                        KeyValuePair<SphereCollider, BoxCollider> pair = new KeyValuePair<SphereCollider, BoxCollider>(sphere, box);
+                        (SphereCollider, BoxCollider) pair = (sphere, box);
                         now.Add(pair);
                         // resolve: out of the box, velocity into the box reversed and scaled by its bounciness
                         rb.transform.position = rb.transform.position + n * depth;
+                        c += n * depth;
                         Vector3 relative = rb.velocity;
                         float into = Vector3.Dot(rb.velocity, n);
                         if (into < 0f) rb.velocity -= n * into * (1f + box.Bounciness);
                         if (!touching.Contains(pair))
                         {
-                            ContactPoint cp = new ContactPoint { point = p, normal = n, thisCollider = sphere, otherCollider = box };
-                            Collision forSphere = new Collision { collider = box, rigidbody = box.attachedRigidbody, relativeVelocity = relative, contacts = new[] { cp } };
-                            ContactPoint cp2 = new ContactPoint { point = p, normal = -n, thisCollider = box, otherCollider = sphere };
-                            Collision forBox = new Collision { collider = sphere, rigidbody = rb, relativeVelocity = relative, contacts = new[] { cp2 } };
+                            Collision forSphere = new Collision { collider = box, relativeVelocity = relative };
+                            Collision forBox = new Collision { collider = sphere, relativeVelocity = relative };
                             Host.SendToScripts(rb.gameObject, "OnCollisionEnter", forSphere, typeof(Collision));
                             if (!box.destroyed) Host.SendToScripts(box.gameObject, "OnCollisionEnter", forBox, typeof(Collision));
                         }

@@ -20,22 +20,14 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
-
     public class Material : Object
     {
         public Color color = Color.white;
         public Texture mainTexture;
         public Vector2 mainTextureOffset = Vector2.zero;
-        public Vector2 mainTextureScale = Vector2.one;
-        public Shader shader;
+        public Vector2 mainTextureScale = new Vector2(1, 1);
 
         public Material(string name) { this.name = name; }
-
-        public Material(Shader shader) { this.shader = shader; name = string.Empty; }
 
         public Material(Material source)
         {
@@ -44,7 +36,6 @@ namespace UnityEngine
             mainTexture = source.mainTexture;
             mainTextureOffset = source.mainTextureOffset;
             mainTextureScale = source.mainTextureScale;
-            shader = source.shader;
         }
     }
 
@@ -70,9 +61,6 @@ namespace UnityEngine
         public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-        /// <summary>In pixels from the rect's corner, as Unity reports it.</summary>
-        public Vector2 pivot { get { return new Vector2(m_Pivot.x * m_Rect.width, m_Pivot.y * m_Rect.height); } }
 
         public Bounds bounds
         {
@@ -96,7 +84,6 @@ namespace UnityEngine
         Material[] m_Materials = new Material[0];
         [NonSerialized] bool m_Instanced;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
@@ -171,14 +158,12 @@ namespace UnityEngine
 
         public bool isPlaying { get { return m_Playing; } }
         public void Play() { m_Playing = true; }
-        public void Stop() { m_Playing = false; }
     }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
+        const float NearClipPlane = 0.3f;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -190,7 +175,7 @@ namespace UnityEngine
             float ny = 2f * position.y / Screen.height - 1f;
             Vector3 local = new Vector3(nx * tanHalf * aspect, ny * tanHalf, 1f);
             Vector3 dir = transform.rotation * local;
-            return new Ray(transform.position + dir * nearClipPlane, dir);
+            return new Ray(transform.position + dir * NearClipPlane, dir);
         }
     }
 

@@ -3,39 +3,26 @@
 using System;
 using UnityEngine.Events;
 
-namespace UnityEngine.EventSystems
-{
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-    }
-}
-
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UnityEngine.EventSystems.UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = string.Empty;
-        public int fontSize = 14;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
-        public float fillAmount = 1f;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 
@@ -47,9 +34,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UnityEngine.EventSystems.UIBehaviour
+    public class Selectable : MonoBehaviour
     {
-        public bool interactable = true;
     }
 
     public class Button : Selectable

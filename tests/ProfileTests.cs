@@ -1,0 +1,229 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The profile's jobs, played through the Game scene: each match is a 2-minute one whose
+/// periods are skipped to their last minute.
+/// </summary>
+public class ProfileTests
+{
+    static readonly float[] periodEnds = { 0, 45, 90, 105, 120 };
+
+    // The Game scene as a menu starts it: the profile set between the scene's Awake and Start,
+    // one player for Team1, normal level, 2 minutes.
+    internal static Game StartMatch(string mode, Action<PlayerProfile> setup = null)
+    {
+        Harness.Start("Game");
+        PlayerProfile pp = PlayerProfile.Instance;
+        pp.selectedGameModeDefinition = pp.gameModeDefinitions.Find(x => x.name == mode);
+        pp.time = 4;
+        pp.level = 1;
+        pp.players = 1;
+        pp.playersTeam[0] = Game.Team.Team1;
+        if (setup != null) setup(pp);
+        Host.RunFrame();
+        return Harness.Find<Game>("Game");
+    }
+
+    internal static Game Reload()
+    {
+        Application.LoadLevel("Game");
+        Host.RunFrames(2);
+        return Harness.Find<Game>("Game");
+    }
+
+    // Runs the match until done, each period skipped to its last minute; score1 >= 0 holds the
+    // score there. The player resumes from the half-time pause.
+    internal static bool Play(Game game, Func<bool> done, int score1 = -1, int score2 = -1)
+    {
+        for (int i = 0; i < 20000; i++)
+        {
+            if (done()) return true;
+            if (game.period >= 1 && game.period <= 4 && game.end == 0)
+            {
+                Game.time = Mathf.Max(Game.time, (periodEnds[game.period] - 1) * 3600);
+                if (score1 >= 0)
+                {
+                    game.stat_score[1] = score1;
+                    game.stat_score[2] = score2;
+                }
+            }
+            if (Game.IsPause() && GameObject.Find("ButtonResume") != null)
+                Harness.Press("ButtonResume");
+            Host.RunFrame();
+        }
+        return false;
+    }
+
+    internal static bool PlayToEnd(Game game, int score1, int score2)
+    {
+        return Play(game, () => game.endMatch >= 3, score1, score2);   // the menu after the match is open
+    }
+
+    // Puts the ball into a goal while it is in play.
+    static void ScoreGoal(Game game, Game.Team scorer)
+    {
+        Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
+        float x = (scorer == Game.Team.Team1 ? -game.side : game.side) * (Game.HALFX + 1);
+        Harness.Find<Ball>("Ball").reset(x, 0.5f, 0);
+        Assert.True(Host.RunUntil(() => game.goal != 0, 5));
+    }
+
+    [Fact]
+    public void QuickGameWithoutMenuShowsTheFirstTwoTeams()
+    {
+        Harness.Start("Game");
+        Host.RunFrame();
+        PlayerProfile pp = PlayerProfile.Instance;
+        Hud hud = Harness.Find<Hud>("Hud");
+        Assert.Equal("QuickGame", pp.selectedGameModeDefinition.name);
+        Assert.Same(pp.teamDefinitions[0], pp.selectedTeam1);
+        Assert.Same(pp.teamDefinitions[1], pp.selectedTeam2);
+        Assert.Equal("北京\n龙队", Harness.Find<Text>("Name (1)").text);
+        Assert.Equal("上海\n虎队", Harness.Find<Text>("Name (2)").text);
+        Assert.Equal(pp.selectedTeam1.colShirt1, hud.teamColor1.color);
+        Assert.Equal(pp.selectedTeam2.colShirt2, hud.teamColor2.color);
+
+        // The alternative kits: kit 1's pants colour becomes the shirt, and kit 2's.
+        pp.teamColors = new int[] { 2, 3 };
+        pp.selectedTeam2 = pp.teamDefinitions[5];
+        Reload();
+        hud = Harness.Find<Hud>("Hud");
+        Assert.Equal(pp.selectedTeam1.colPants1, hud.teamColor1.color);
+        Assert.Equal(pp.teamDefinitions[5].colPants2, hud.teamColor2.color);
+        Assert.Equal("武汉\n玫瑰 女足", Harness.Find<Text>("Name (2)").text);
+    }
+
+    [Fact]
+    public void PartyQuickGameCountsThePartyPlayersGoalsAndShowsItsRank()
+    {
+        Game game = StartMatch("PartyQuickGame", pp =>
+        {
+            pp.partyPlayers[0].goalsSelfRound = 1;
+            pp.partyPlayer = pp.partyPlayers[2];
+        });
+        Hud hud = Harness.Find<Hud>("Hud");
+        PartyPlayer player = PlayerProfile.Instance.partyPlayers[2];
+        Assert.True(hud.partyPlayer[2].gameObject.activeSelf);
+        Assert.Equal("玩家3", hud.labelPartyPlayerName[2].text);
+
+        ScoreGoal(game, Game.Team.Team1);
+        Host.RunFrame();
+        Assert.Equal(1, player.goalsSelfRound);
+        Assert.Equal(1, player.goalsSelfTotal);
+        Assert.Equal("1st", hud.labelPartyPlayerScore[2].text);
+
+        Assert.True(Host.RunUntil(() => game.goal == 0, 2000));
+        ScoreGoal(game, Game.Team.Team2);
+        Host.RunFrame();
+        Assert.Equal(1, player.goalsOtherRound);
+        Assert.Equal(1, player.goalsOtherTotal);
+        Assert.Equal("2nd", hud.labelPartyPlayerScore[2].text);
+    }
+
+    [Fact]
+    public void WonQuickGameKeepsGoldLostSilverAndAWinSubmitsAScore()
+    {
+        Game game = StartMatch("QuickGame");
+        PlayerProfile pp = PlayerProfile.Instance;
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            Assert.True(PlayToEnd(game, 0, 2));
+            Assert.Equal(SeasonManager.Trophy.Silver, SeasonManager.Instance.getTrophy(pp.selectedGameModeDefinition, pp.selectedTeam1));
+            Assert.DoesNotContain("Social.ReportScore", log.ToString());
+            Assert.True(PlayToEnd(Reload(), 3, 0));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        // The best trophy is kept.
+        SeasonManager.Instance.saveTrophy(pp.selectedGameModeDefinition, pp.selectedTeam1, SeasonManager.Trophy.Silver);
+        Assert.Equal(SeasonManager.Trophy.Gold, SeasonManager.Instance.getTrophy(pp.selectedGameModeDefinition, pp.selectedTeam1));
+        // 3 goals ahead at level 1: 3 × 2 points.
+        Assert.Contains("Social.ReportScore: 6 " + Defs.leaderboardScore, log.ToString());
+        Assert.Contains("Social.ReportProgress: " + Defs.achievementFirstWin, log.ToString());
+    }
+
+    [Fact]
+    public void PartyTotalsAndTheSeasonSurviveARestart()
+    {
+        Harness.Start("Game");
+        PlayerProfile pp = PlayerProfile.Instance;
+        SeasonDefinition league = pp.gameModeDefinitions.Find(x => x.name == "League").seasonDefinition;
+        pp.partyPlayers[3].goalsSelfTotal = 7;
+        pp.partyPlayers[3].goalsOtherTotal = 2;
+        GameEngineStorage.Instance.Save();
+        SeasonManager.Instance.simuRound(league, pp.teamDefinitions[0], pp.teamDefinitions[3], Game.Team.Team1, 2, 1);
+
+        string path = Application.persistentDataPath;
+        Host.Reset();
+        Application.persistentDataPath = path;
+
+        pp = PlayerProfile.Instance;
+        Assert.Equal(7, pp.partyPlayers[3].goalsSelfTotal);
+        Assert.Equal(2, pp.partyPlayers[3].goalsOtherTotal);
+        SeasonTableRow row = SeasonManager.Instance.getTable(league).Find(x => x.team == 1);
+        Assert.Equal(3, row.points);
+        Assert.Equal(1, row.played);
+    }
+
+    [Fact]
+    public void TutorialShowsItsHintsOneAfterAnother()
+    {
+        StartMatch("Tutorial");
+        MenuManager menuManager = Harness.Find<MenuManager>("MenuManager");
+        string[] hints = new string[3];
+        for (int i = 0; i < hints.Length; i++)
+        {
+            Assert.True(Host.RunUntil(() => menuManager.CurrentMenu is DialogTutor, 600));
+            hints[i] = ((DialogTutor)menuManager.CurrentMenu).labelTitle.text;
+            Assert.True(Game.IsPause());
+            Harness.Press("ButtonLeft");
+            Assert.True(Host.RunUntil(() => !Game.IsPause(), 600));
+        }
+        Assert.StartsWith("你好", hints[0]);
+        Assert.Equal(3, new System.Collections.Generic.HashSet<string>(hints).Count);
+    }
+
+    [Fact]
+    public void SpacePlaysWithFewSticksAndNoOuts()
+    {
+        Game game = StartMatch("Space");
+        Assert.Equal(10, Array.FindAll(UnityEngine.Object.FindObjectsOfType<Stick>(), x => x.active).Length);
+        Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
+        Harness.Find<Ball>("Ball").reset(0, 0.5f, Game.HALFZ + 2);
+        Host.RunFrames(5);
+        Assert.Equal(0, game.out_);
+    }
+
+    [Fact]
+    public void ShootoutFillsItsBoardUntilATeamHasWon()
+    {
+        Game game = StartMatch("Shootout");
+        Hud hud = Harness.Find<Hud>("Hud");
+        Assert.True(Play(game, () => game.endMatch >= 3));
+        Assert.NotEqual(Game.Team.NotSet, game.won);
+        int shots = Array.FindAll(hud.hudPenaltiesResult1, x => x.overrideSprite != null).Length
+            + Array.FindAll(hud.hudPenaltiesResult2, x => x.overrideSprite != null).Length;
+        Assert.True(shots >= 6);
+        Assert.Equal(game.won == Game.Team.Team1, game.stat_score[1] > game.stat_score[2]);
+    }
+
+    [Fact]
+    public void DrawnQuickGameGoesToOvertimeThenToAShootout()
+    {
+        Game game = StartMatch("QuickGame");
+        Assert.True(game.overtime);
+        Assert.True(Play(game, () => game.period == 3, 1, 1));
+        Assert.True(Play(game, () => game.shootout != 0, 1, 1));
+        Assert.Equal(0, game.endMatch);
+        Assert.True(Harness.Find<Hud>("Hud").hudPenalties.gameObject.activeSelf);
+    }
+}
