@@ -12,6 +12,10 @@ public static class Scenes
 {
     public static void Register()
     {
+        // The project's physics setting. The scripts' kicks are made for a strong gravity: a shot
+        // leaves at 30 to 50 units a second with a lift of 15 and must dip under the 3-unit
+        // crossbar within about 20 units; under Unity's default -9.81 every shot clears it.
+        Physics.gravity = new Vector3(0, -40, 0);
         Host.RegisterScene("Loading", BuildLoading);
         Host.RegisterScene("Menu", BuildMenu);
         Host.RegisterScene("Game", BuildGame);
@@ -145,12 +149,13 @@ public static class Scenes
         lawnBox.material = Bounce("Lawn", 0.6f);
         GameObject goalLeft = BuildGoal("GoalLeft", -1);
         GameObject goalRight = BuildGoal("GoalRight", 1);
+        GameObject boards = BuildBoards();
 
         GameObject ball = BuildBall();
         GameObject stickman = BuildStickman();
 
         Activate(gameGo, cameraGo, game.cameraGoal1.gameObject, game.cameraGoal2.gameObject, manager, recorder, hudGo,
-            locations, grasParticle, glitter, flagLeft, flagRight, lawn, goalLeft, goalRight, ball, stickman);
+            locations, grasParticle, glitter, flagLeft, flagRight, lawn, goalLeft, goalRight, boards, ball, stickman);
     }
 
     static Camera GoalCamera(string name, int sideX)
@@ -314,6 +319,19 @@ public static class Scenes
         return go;
     }
 
+    // The boards round the pitch, at the bounds the players keep to (MAXX, MAXZ), so a ball played
+    // out stops where a player can fetch it. Low enough for the camera to look over them.
+    static GameObject BuildBoards()
+    {
+        GameObject go = Root("Boards");
+        const float height = 3;
+        Box(go.transform, "Board", new Vector3(0, height * 0.5f, Game.MAXZ + 0.5f), new Vector3(2 * Game.MAXX + 2, height, 1), 0.3f);
+        Box(go.transform, "Board", new Vector3(0, height * 0.5f, -Game.MAXZ - 0.5f), new Vector3(2 * Game.MAXX + 2, height, 1), 0.3f);
+        Box(go.transform, "Board", new Vector3(Game.MAXX + 0.5f, height * 0.5f, 0), new Vector3(1, height, 2 * Game.MAXZ + 2), 0.3f);
+        Box(go.transform, "Board", new Vector3(-Game.MAXX - 0.5f, height * 0.5f, 0), new Vector3(1, height, 2 * Game.MAXZ + 2), 0.3f);
+        return go;
+    }
+
     static GameObject BuildBall()
     {
         GameObject go = Root("Ball");
@@ -396,8 +414,10 @@ public static class Scenes
         float scale = girl ? 0.95f : 1;
 
         // The bodies are heavy where a body is: pelvis and chest; the pelvis's strong drag keeps the
-        // launch of a foul to a short hop, the limbs' drag lets them trail behind.
-        Rigidbody pelvis = Bone(go.transform, "Hips", new Vector3(0, 1.05f, 0) * scale, 12, 60, 0.15f);
+        // launch of a foul to a short hop, the limbs' drag lets them trail behind. The pelvis has no
+        // collider: it sinks into the lawn, where a bounce would lift it again and again, while the
+        // head and limbs come to lie on the grass.
+        Rigidbody pelvis = Bone(go.transform, "Hips", new Vector3(0, 1.05f, 0) * scale, 12, 60, 0);
         Rigidbody chest = Bone(pelvis.transform, "Chest", new Vector3(0, 0.4f, 0) * scale, 10, 30, 0.15f);
         Rigidbody head = Bone(chest.transform, "Head", new Vector3(0, 0.35f, 0) * scale, 5, 15, 0.12f);
         Rigidbody leftThigh = Bone(pelvis.transform, "LeftUpLeg", new Vector3(-0.1f, -0.05f, 0) * scale, 7, 30, 0.08f);
@@ -442,7 +462,8 @@ public static class Scenes
         body.drag = drag;
         body.angularDrag = 5;
         body.isKinematic = true;
-        go.AddComponent<SphereCollider>().radius = radius;
+        if (radius > 0)
+            go.AddComponent<SphereCollider>().radius = radius;
         return body;
     }
 

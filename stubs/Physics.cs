@@ -49,17 +49,6 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         public Vector3 center = Vector3.zero;
-
-        internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
-
-        internal float WorldRadius
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            }
-        }
     }
 
     public class BoxCollider : Collider
@@ -219,6 +208,7 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        const float BounceThreshold = 2f;
 
         static HashSet<(SphereCollider, BoxCollider)> touching = new HashSet<(SphereCollider, BoxCollider)>(PairComparer.Instance);
 
@@ -252,6 +242,10 @@ namespace UnityEngine
         }
 
         /// <summary>One physics step: integrate every non-kinematic body, then sphere-box contacts.</summary>
+        /// <summary>One physics step: integrate every non-kinematic body, resolve sphere-box contacts, then
+        /// send OnCollisionEnter for the contacts that began. Each body moves in world space on its own (as a
+        /// ragdoll's bones do): new poses are worked out for all bodies first and written parents first, so
+        /// moving a body never drags the bodies under it.</summary>
         internal static void Step(float dt)
         {
             List<Rigidbody> bodies = new List<Rigidbody>();
@@ -266,14 +260,17 @@ namespace UnityEngine
                 }
                 if (rb.gameObject.activeInHierarchy) bodies.Add(rb);
             }
-            // each body moves in world space on its own (as a ragdoll's bones do), so new poses are worked
-            // out from where every body is now and written parents first
             Dictionary<Rigidbody, int> depth = new Dictionary<Rigidbody, int>();
             foreach (Rigidbody rb in bodies) depth[rb] = Depth(rb.transform);
             bodies.Sort((a, b) => depth[a].CompareTo(depth[b]));
-            List<KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>>> poses = new List<KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>>>();
-            foreach (Rigidbody rb in bodies)
+
+            Vector3[] positions = new Vector3[bodies.Count];
+            Quaternion[] rotations = new Quaternion[bodies.Count];
+            Vector3[] approach = new Vector3[bodies.Count];
+            for (int i = 0; i < bodies.Count; i++)
             {
+                Rigidbody rb = bodies[i];
+                approach[i] = rb.velocity;
                 rb.velocity += rb.pendingVelocity;
                 rb.angularVelocity += rb.pendingAngular;
                 rb.pendingVelocity = Vector3.zero;
@@ -283,17 +280,20 @@ namespace UnityEngine
                 rb.angularVelocity *= 1f / (1f + rb.angularDrag * dt);
                 float w = rb.angularVelocity.magnitude;
                 if (w > rb.maxAngularVelocity) { rb.angularVelocity *= rb.maxAngularVelocity / w; w = rb.maxAngularVelocity; }
-                Vector3 pos = rb.transform.position + rb.velocity * dt;
-                Quaternion rot = rb.transform.rotation;
-                if (w > 0f) rot = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity / w) * rot;
-                poses.Add(new KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>>(rb, new KeyValuePair<Vector3, Quaternion>(pos, rot)));
+                positions[i] = rb.transform.position + rb.velocity * dt;
+                rotations[i] = rb.transform.rotation;
+                if (w > 0f) rotations[i] = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity / w) * rotations[i];
             }
-            foreach (KeyValuePair<Rigidbody, KeyValuePair<Vector3, Quaternion>> p in poses)
+
+            List<KeyValuePair<Collision, GameObject>> began = Contacts(bodies, positions, rotations, approach);
+
+            for (int i = 0; i < bodies.Count; i++)
             {
-                p.Key.transform.position = p.Value.Key;
-                p.Key.transform.rotation = p.Value.Value;
+                bodies[i].transform.position = positions[i];
+                bodies[i].transform.rotation = rotations[i];
             }
-            Contacts(bodies);
+            foreach (KeyValuePair<Collision, GameObject> e in began)
+                if (Object.IsAlive(e.Value)) Host.SendToScripts(e.Value, "OnCollisionEnter", e.Key, typeof(Collision));
         }
 
         sealed class PairComparer : IEqualityComparer<(SphereCollider, BoxCollider)>
@@ -310,33 +310,37 @@ namespace UnityEngine
             return d;
         }
 
-        static void Contacts(List<Rigidbody> bodies)
+        /// <summary>Pushes each body's spheres out of the boxes (on its new pose) and turns its velocity into
+        /// the box round by the box's bounciness; answers the collisions that began, for both objects.</summary>
+        static List<KeyValuePair<Collision, GameObject>> Contacts(List<Rigidbody> bodies, Vector3[] positions, Quaternion[] rotations, Vector3[] approach)
         {
+            List<KeyValuePair<Collision, GameObject>> began = new List<KeyValuePair<Collision, GameObject>>();
             List<BoxShape> boxes = ActiveBoxes();
             HashSet<(SphereCollider, BoxCollider)> now = new HashSet<(SphereCollider, BoxCollider)>(PairComparer.Instance);
-            foreach (Rigidbody rb in bodies)
+            for (int i = 0; i < bodies.Count; i++)
             {
-                if (rb.isKinematic || rb.destroyed) continue;
-                foreach (Component comp in rb.gameObject.components.ToArray())
+                Rigidbody rb = bodies[i];
+                Vector3 scale = rb.transform.lossyScale;
+                float maxScale = Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+                foreach (Component comp in rb.gameObject.components)
                 {
                     SphereCollider sphere = comp as SphereCollider;
                     if (sphere == null || sphere.destroyed || !sphere.enabled) continue;
-                    Vector3 c = sphere.WorldCenter;
-                    float r = sphere.WorldRadius;
+                    Vector3 c = positions[i] + rotations[i] * Vector3.Scale(scale, sphere.center);
+                    float r = sphere.radius * maxScale;
                     foreach (BoxShape shape in boxes)
                     {
                         BoxCollider box = shape.box;
-                        if (box.destroyed || box.gameObject == rb.gameObject || !box.gameObject.activeInHierarchy) continue;
-                        if (rb.destroyed || !rb.gameObject.activeInHierarchy) break;
+                        if (box.gameObject == rb.gameObject) continue;
                         bool inside;
                         Vector3 insideNormal;
                         Vector3 p = shape.ClosestPoint(c, out inside, out insideNormal);
                         Vector3 n;
-                        float depth;
+                        float push;
                         if (inside)
                         {
                             n = insideNormal;
-                            depth = r + (p - c).magnitude;
+                            push = r + (p - c).magnitude;
                         }
                         else
                         {
@@ -344,27 +348,28 @@ namespace UnityEngine
                             float dist = d.magnitude;
                             if (dist >= r) continue;
                             n = dist > 1e-6f ? d / dist : Vector3.up;
-                            depth = r - dist;
+                            push = r - dist;
                         }
                         (SphereCollider, BoxCollider) pair = (sphere, box);
                         now.Add(pair);
-                        // resolve: out of the box, velocity into the box reversed and scaled by its bounciness
-                        rb.transform.position = rb.transform.position + n * depth;
-                        c += n * depth;
+                        positions[i] += n * push;
+                        c += n * push;
                         Vector3 relative = rb.velocity;
                         float into = Vector3.Dot(rb.velocity, n);
-                        if (into < 0f) rb.velocity -= n * into * (1f + box.Bounciness);
+                        // as Unity's Physics.bounceThreshold (2): a body that came in slower than that (at the start
+                        // of the step, before this step's forces) comes to rest instead of bouncing
+                        bool bounces = Vector3.Dot(approach[i], n) < -BounceThreshold;
+                        if (into < 0f) rb.velocity -= n * into * (1f + (bounces ? box.Bounciness : 0f));
                         if (!touching.Contains(pair))
                         {
-                            Collision forSphere = new Collision { collider = box, relativeVelocity = relative };
-                            Collision forBox = new Collision { collider = sphere, relativeVelocity = relative };
-                            Host.SendToScripts(rb.gameObject, "OnCollisionEnter", forSphere, typeof(Collision));
-                            if (!box.destroyed) Host.SendToScripts(box.gameObject, "OnCollisionEnter", forBox, typeof(Collision));
+                            began.Add(new KeyValuePair<Collision, GameObject>(new Collision { collider = box, relativeVelocity = relative }, rb.gameObject));
+                            began.Add(new KeyValuePair<Collision, GameObject>(new Collision { collider = sphere, relativeVelocity = relative }, box.gameObject));
                         }
                     }
                 }
             }
             touching = now;
+            return began;
         }
     }
 }

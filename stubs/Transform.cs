@@ -1,7 +1,6 @@
 // Stand-in for Unity's Transform: a parent/child hierarchy with local position, rotation and scale,
 // world values composed through the parents. Written from Unity's documented behaviour.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,19 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The button states of one input slot, read from the keyboard (slot 0: Ctrl is button 1, Alt is
-/// button 2), one UpdateData a frame.
-/// </summary>
+// The button states of one input slot read from the keyboard (Ctrl button 1, Alt button 2).
 public class JoypadDataTests
 {
     static JoypadData Slot(int indexPlayer = 0)
     {
         Host.Reset();
-        JoypadData d = new JoypadData();
-        d.indexPlayer = indexPlayer;
-        d.Reset();
-        return d;
+        return new JoypadData { indexPlayer = indexPlayer };
     }
 
     static void Frame(JoypadData d, int frames = 1)
@@ -45,7 +39,6 @@ public class JoypadDataTests
         Assert.Equal(Joypad.PUSH_END, d.button1);
         Assert.True(d.ButtonPushEnd(1) && d.ButtonPushEnd(0));
         Assert.False(d.ButtonPushEnd(2) || d.ButtonPush(0));
-        // Three frames down at 60 a second; kept after the release.
         Assert.Equal(0.05f, d.buttonPressTime, 3);
 
         Frame(d);
@@ -54,24 +47,15 @@ public class JoypadDataTests
     }
 
     [Fact]
-    public void VirtualReleaseIsClearedAfterItIsRead()
-    {
-        JoypadData d = Slot(-1);
-        d.button1 = Joypad.PUSH_END;
-        Assert.True(d.ButtonPushEnd(0));
-        Frame(d);
-        Assert.Equal(0, d.button1);
-        Assert.False(d.ButtonPushEnd(0));
-    }
-
-    [Fact]
-    public void ComputerSlotReadsNoDevice()
+    public void ComputerSlotReadsNoDeviceAndClearsAVirtualRelease()
     {
         JoypadData d = Slot(-1);
         Input.SetKey(KeyCode.LeftAlt, true);
         Input.SetKey(KeyCode.RightArrow, true);
+        d.button1 = Joypad.PUSH_END;
+        Assert.True(d.ButtonPushEnd(0));
         Frame(d);
-        Assert.Equal(0, d.button2);
+        Assert.False(d.ButtonPushEnd(0) || d.ButtonPush(0));
         Assert.Equal(Vector2.zero, d.joy);
     }
 

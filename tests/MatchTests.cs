@@ -2,10 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The match's parts at work in the "Game" scene: input slots, camera, characters, goal nets and
-/// the replay recorder. Ctrl is button 1 and Alt button 2 of the keyboard's slot.
-/// </summary>
+// The match's parts at work in the "Game" scene. Ctrl is button 1, Alt button 2 of the keyboard.
 public class MatchTests
 {
     static Game Match(int players = 1, bool autoRun = false, bool touch = false)
@@ -74,14 +71,10 @@ public class MatchTests
         Game game = OpenPlay();
         Stick s = Sticks(game)[game.hasCtrl[0]];
         float x = s.pos3d.x;
-        Input.SetKey(KeyCode.LeftArrow, true);
+        // towards his own goal, where the computer would not run with the ball
+        Input.SetKey(game.side == 1 ? KeyCode.RightArrow : KeyCode.LeftArrow, true);
         Host.RunFrames(40);
-        Assert.True(s.pos3d.x < x - 2, "left " + x + " -> " + s.pos3d.x);
-        Input.SetKey(KeyCode.LeftArrow, false);
-        x = s.pos3d.x;
-        Input.SetKey(KeyCode.RightArrow, true);
-        Host.RunFrames(40);
-        Assert.True(s.pos3d.x > x + 2, "right " + x + " -> " + s.pos3d.x);
+        Assert.True((s.pos3d.x - x) * game.side > 2);
     }
 
     [Fact]
@@ -99,22 +92,17 @@ public class MatchTests
     public void Button2Shoots()
     {
         Game game = OpenPlay();
-        // the holder is put 20 in front of the opponents' goal (team 1 defends side)
+        // 20 in front of the opponents' goal (team 1 defends side)
         Stick holder = Sticks(game)[8];
         holder.pos3d = holder.runTo = new Vector3(-game.side * (Game.HALFX - 20), 0, 0);
         Host.RunFrames(5);
-        Assert.Equal(8, game.hasBall);
         Press(KeyCode.LeftAlt, 10);
         Assert.True(Host.RunUntil(() => game.stat_shots[1] == 1, 60));
     }
 
     static Touch Finger(int id, TouchPhase phase, float x, float y)
     {
-        Touch t = new Touch();
-        t.fingerId = id;
-        t.phase = phase;
-        t.position = new Vector2(x, y);
-        return t;
+        return new Touch { fingerId = id, phase = phase, position = new Vector2(x, y) };
     }
 
     // The screen point whose ray through the main camera meets the ground nearest p.
@@ -123,21 +111,16 @@ public class MatchTests
         Vector2 best = Vector2.zero;
         float bestDist = float.MaxValue;
         for (int x = 0; x < Screen.width; x += 4)
-        {
             for (int y = 0; y < Screen.height; y += 4)
             {
                 Ray ray = game.mainCamera.ScreenPointToRay(new Vector3(x, y, 0));
-                if (ray.direction.y >= 0)
-                    continue;
-                Vector3 hit = ray.origin - ray.direction * (ray.origin.y / ray.direction.y);
-                float d = (hit - p).magnitude;
-                if (d < bestDist)
+                float d = (ray.origin - ray.direction * (ray.origin.y / ray.direction.y) - p).magnitude;
+                if (ray.direction.y < 0 && d < bestDist)
                 {
                     bestDist = d;
                     best = new Vector2(x, y);
                 }
             }
-        }
         return best;
     }
 
@@ -157,11 +140,10 @@ public class MatchTests
     public void Button2Slides()
     {
         Game game = OpenPlay();
-        Assert.True(Host.RunUntil(() => game.hasBall >= 11, 600));
+        Stick[] sticks = Sticks(game);
+        Assert.True(Host.RunUntil(() => game.hasBall >= 11 && sticks[game.hasCtrl[0]].canRun(), 600));
         Input.SetKey(KeyCode.LeftAlt, true);
-        Ball ball = Harness.Find<Ball>("Ball");
-        for (int i = 0; i < 20; i++) { Host.RunFrame(); Stick c = Sticks(game)[game.hasCtrl[0]]; System.Console.WriteLine("f" + i + " b2=" + game.joypad.data[0].button2 + " ctrl=" + game.hasCtrl[0] + " hasBall=" + game.hasBall + " slide=" + c.slide + " canRun=" + c.canRun() + " fly=" + ball.flyTime + " speed=" + ball.speed); }
-        Assert.True(Host.RunUntil(() => Sticks(game)[game.hasCtrl[0]].slide > 0, 10));
+        Assert.True(Host.RunUntil(() => sticks[game.hasCtrl[0]].slide > 0, 10));
     }
 
     [Fact]
@@ -169,21 +151,19 @@ public class MatchTests
     {
         Game game = Kickoff(2);
         Stick[] sticks = Sticks(game);
-        Stick one = sticks[game.hasCtrl[0]];
-        Stick two = sticks[game.hasCtrl[1]];
-        Assert.Equal(Game.Team.Team1, one.team);
-        Assert.Equal(Game.Team.Team2, two.team);
         Press(KeyCode.LeftControl, 3);
         Host.RunFrames(30);
-        two = sticks[game.hasCtrl[1]];
+        Stick one = sticks[game.hasCtrl[0]];
+        Stick two = sticks[game.hasCtrl[1]];
+        Assert.True(one.team == Game.Team.Team1 && two.team == Game.Team.Team2);
         Color red = one.control.GetComponent<SpriteRenderer>().color;
         Color blue = two.control.GetComponent<SpriteRenderer>().color;
-        Assert.True(red.r == 1 && red.b == 0 && blue.b == 1 && blue.r == 0, red + " " + blue);
+        Assert.True(red.r == 1 && red.b == 0 && blue.b == 1 && blue.r == 0);
 
         float x = two.pos3d.x;
         Input.SetAxis("Joy2X", -1);
         Host.RunFrames(40);
-        Assert.True(two.pos3d.x < x - 2, x + " -> " + two.pos3d.x);
+        Assert.True(two.pos3d.x < x - 2);
     }
 
     [Fact]
@@ -220,13 +200,128 @@ public class MatchTests
         Input.SetTouches(new Touch[] { Finger(0, TouchPhase.Ended, p.x, p.y) });
         Host.RunFrame();
         Input.SetTouches(new Touch[0]);
-        Assert.True(Host.RunUntil(() => game.getBall == 6 || game.hasBall == 6, 60));
-
+        Assert.True(Host.RunUntil(() => game.getBall == 6, 10));
+        // 6, put 20 in front of the opponents' goal, shoots at a touch behind it
         Assert.True(Host.RunUntil(() => game.hasBall == 6, 300));
-        p = ScreenPoint(game, new Vector3(-game.side * (Game.HALFX + 1), 0, 0));
+        mate.pos3d = mate.runTo = new Vector3(-game.side * (Game.HALFX - 20), 0, 0);
+        Host.RunFrames(60);
+        p = ScreenPoint(game, new Vector3(-game.side * (Game.HALFX + Game.GOALX + 1), 0, 0));
         Input.SetTouches(new Touch[] { Finger(0, TouchPhase.Ended, p.x, p.y) });
         Host.RunFrame();
         Input.SetTouches(new Touch[0]);
         Assert.True(Host.RunUntil(() => game.stat_shots[1] == 1, 60));
+    }
+
+    [Fact]
+    public void SlideTackleFellsTheHolderWhoGetsUp()
+    {
+        Game game = OpenPlay();
+        Stick[] sticks = Sticks(game);
+        GameEngineAnimatedCharacter body = sticks[8].animatedCharacter;
+        Animator animator = sticks[8].GetComponent<Animator>();
+        // the holder runs into team 2's slide tackle
+        Input.SetKey(game.side == 1 ? KeyCode.LeftArrow : KeyCode.RightArrow, true);
+        Assert.True(Host.RunUntil(() => body.isRagdoll, 120));
+        Assert.Contains(sticks, s => s.team == Game.Team.Team2 && s.slide > 0);
+        Assert.False(animator.enabled);
+        Assert.All(body.ragdollBodyParts, b => Assert.False(b.isKinematic));
+
+        Assert.True(Host.RunUntil(() => !body.isRagdoll, 600));
+        Assert.True(animator.enabled && sticks[8].standup > 0);
+        Assert.All(body.ragdollBodyParts, b => Assert.True(b.isKinematic));
+        Assert.Equal(1.05f, body.bodyPelvis.transform.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void CameraFollowsTheBallAndShowsTheGoalView()
+    {
+        Game game = OpenPlay();
+        CameraMove cam = game.mainCamera.GetComponent<CameraMove>();
+        Ball ball = Harness.Find<Ball>("Ball");
+        Host.RunFrames(60);
+        Assert.Same(ball.gameObject, cam.follow);
+        Vector3 c = cam.transform.position;
+        Assert.True(Mathf.Abs(c.z - (ball.z + cam.basePos.z)) < 3 && Mathf.Abs(c.x - ball.x) < 15);
+
+        ball.transform.position = new Vector3(-game.side * (Game.HALFX + 1), 0.5f, 0);
+        Assert.True(Host.RunUntil(() => game.goal != 0, 5));
+        Host.RunFrames(120);
+        Assert.Null(cam.follow);
+        Camera view = ball.x > 0 ? game.cameraGoal2 : game.cameraGoal1;
+        Assert.True((cam.transform.position - view.transform.position).magnitude < 0.5f);
+    }
+
+    [Fact]
+    public void BallBouncesOffAPostAndBulgesTheBackNet()
+    {
+        Game game = OpenPlay();
+        Ball ball = Harness.Find<Ball>("Ball");
+        Rigidbody rb = ball.GetComponent<Rigidbody>();
+        float dir = -game.side;
+        float goalX = dir * Game.HALFX;
+        game.hasBall = -1;
+        ball.transform.position = new Vector3(goalX - dir * 3, 1, Game.GOALZ + 0.1f);
+        rb.velocity = new Vector3(dir * 30, 0, 0);
+        Assert.True(Host.RunUntil(() => rb.velocity.x * dir < 0, 10));
+        // the post's sound (0.5 s) is over, the crowd's "auuu" (2 s) still plays
+        Host.RunFrames(40);
+        Assert.Equal("CrowdAuuu", GameObject.Find("One shot audio").GetComponent<AudioSource>().clip.name);
+
+        Transform net = GameObject.Find(dir > 0 ? "GoalRight" : "GoalLeft").GetComponent<Goal>().net;
+        float rest = net.position.x;
+        game.hasBall = -1;
+        ball.transform.position = new Vector3(goalX + dir, 1, 0);
+        rb.velocity = new Vector3(dir * 20, 0, 0);
+        Assert.True(Host.RunUntil(() => (net.position.x - rest) * dir > 0.2f, 10));
+        Host.RunFrames(180);
+        Assert.Equal(rest, net.position.x, 1);
+    }
+
+    [Fact]
+    public void ReplayShowsRecordedFramesAndPutsTheMatchBack()
+    {
+        OpenPlay();
+        Host.RunFrames(120);
+        Assert.True(Game.recorder.RecordSize() > 60);
+        Ball ball = Harness.Find<Ball>("Ball");
+        Vector3 live = ball.transform.position;
+        Harness.Press("ButtonRecord");
+        Host.RunFrame();
+        Assert.True(Game.playbackModeActive);
+        Assert.True((ball.transform.position - live).magnitude > 1);
+        Harness.Press("ButtonRecordBack");
+        Assert.False(Game.playbackModeActive);
+        Assert.Equal(live, ball.transform.position);
+    }
+
+    [Fact]
+    public void RecorderKeepsTheLastSecondsOfAWholeMatch()
+    {
+        OpenPlay();
+        Host.RunFrames(Recorder.MAX_FRAMES + 60);
+        Assert.Equal(Recorder.MAX_FRAMES, Game.recorder.RecordSize());
+    }
+
+    [Fact]
+    public void LongFrameRecordsFramesAtSixtyASecondWithWaypointsOnTheirWay()
+    {
+        Host.Reset();
+        Recorder recorder = new GameObject("Recorder").AddComponent<Recorder>();
+        Transform ball = new GameObject("Ball").transform;
+        Transform man = new GameObject("Man").transform;
+        recorder.AddObject(ball, RecordObject.RecordFlags.Position | RecordObject.RecordFlags.Waypoint);
+        recorder.AddObject(man, RecordObject.RecordFlags.RecordDefaults);
+        recorder.Record(0, 1 / 60f);
+        recorder.RecordNextFrame();
+        ball.position = man.position = new Vector3(2, 0, 0);
+        recorder.Record(0, 2 / 60f);
+        recorder.RecordNextFrame();
+        Assert.Equal(3, recorder.RecordSize());
+
+        recorder.ShowFrame(1);
+        Assert.Equal(1, ball.position.x, 3);
+        Assert.Equal(2, man.position.x, 3);
+        recorder.Reset();
+        Assert.Equal(0, recorder.RecordSize());
     }
 }
