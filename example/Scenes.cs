@@ -414,10 +414,8 @@ public static class Scenes
         float scale = girl ? 0.95f : 1;
 
         // The bodies are heavy where a body is: pelvis and chest; the pelvis's strong drag keeps the
-        // launch of a foul to a short hop, the limbs' drag lets them trail behind. The pelvis has no
-        // collider: it sinks into the lawn, where a bounce would lift it again and again, while the
-        // head and limbs come to lie on the grass.
-        Rigidbody pelvis = Bone(go.transform, "Hips", new Vector3(0, 1.05f, 0) * scale, 12, 60, 0);
+        // launch of a foul to a short hop, the limbs' drag lets them trail behind.
+        Rigidbody pelvis = Bone(go.transform, "Hips", new Vector3(0, 1.05f, 0) * scale, 12, 60, 0.15f);
         Rigidbody chest = Bone(pelvis.transform, "Chest", new Vector3(0, 0.4f, 0) * scale, 10, 30, 0.15f);
         Rigidbody head = Bone(chest.transform, "Head", new Vector3(0, 0.35f, 0) * scale, 5, 15, 0.12f);
         Rigidbody leftThigh = Bone(pelvis.transform, "LeftUpLeg", new Vector3(-0.1f, -0.05f, 0) * scale, 7, 30, 0.08f);
