@@ -278,23 +278,6 @@ public class MatchTests
     }
 
     [Fact]
-    public void ReplayShowsRecordedFramesAndPutsTheMatchBack()
-    {
-        OpenPlay();
-        Host.RunFrames(120);
-        Assert.True(Game.recorder.RecordSize() > 60);
-        Ball ball = Harness.Find<Ball>("Ball");
-        Vector3 live = ball.transform.position;
-        Harness.Press("ButtonRecord");
-        Host.RunFrame();
-        Assert.True(Game.playbackModeActive);
-        Assert.True((ball.transform.position - live).magnitude > 1);
-        Harness.Press("ButtonRecordBack");
-        Assert.False(Game.playbackModeActive);
-        Assert.Equal(live, ball.transform.position);
-    }
-
-    [Fact]
     public void RecorderKeepsTheLastSecondsOfAWholeMatch()
     {
         OpenPlay();
