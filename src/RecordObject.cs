@@ -66,7 +66,9 @@ public class RecordObject
         if (renderer != null)
         {
             s.visible = renderer.enabled;
-            s.color = GetColor();
+            // Reading a material's colour gives the renderer its own copy, so only when it is kept.
+            if (Has(RecordFlags.Material))
+                s.color = GetColor();
         }
         return s;
     }

@@ -40,11 +40,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     /// </summary>
     public void simuRound(SeasonDefinition def, TeamDefinition team1, TeamDefinition team2, Game.Team won, int score1, int score2)
     {
-        Season season = Load(def);
-        if (IsFinished(def, season))
-        {
-            season = NewSeason(def);
-        }
+        Season season = Current(def);
         season.playerTeam = team1.no;
 
         if (season.round < GroupRounds(def))
@@ -71,7 +67,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 
         if (IsFinished(def, season))
         {
-            plist.setInt("SeasonRank " + def.name, Rank(def, season, season.playerTeam));
+            plist.setInt("SeasonRank " + def.name, Rank(season, season.playerTeam));
         }
         plist.setString("Season " + def.name, JsonUtility.ToJson(season));
         GameEngineSingleton<GameEngineStorage>.Instance.Save();
@@ -122,11 +118,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     /// </summary>
     public TeamDefinition getNextOpponent(SeasonDefinition def, TeamDefinition team)
     {
-        Season season = Load(def);
-        if (IsFinished(def, season))
-        {
-            season = NewSeason(def);
-        }
+        Season season = Current(def);
         int[] match = Matches(def, season, season.round).Find(x => x.Contains(team.no));
         return Team(match[0] == team.no ? match[1] : match[0]);
     }
@@ -175,6 +167,13 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     {
         string json = plist.getString("Season " + def.name, null);
         return json == null ? NewSeason(def) : JsonUtility.FromJson<Season>(json);
+    }
+
+    // The season the next match belongs to: the saved one, or a new one once that has finished.
+    Season Current(SeasonDefinition def)
+    {
+        Season season = Load(def);
+        return IsFinished(def, season) ? NewSeason(def) : season;
     }
 
     Season NewSeason(SeasonDefinition def)
@@ -249,7 +248,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         return rankTable(season.table).FindIndex(x => x.team == team) + 1;
     }
 
-    int Rank(SeasonDefinition def, Season season, int team)
+    int Rank(Season season, int team)
     {
         if (season.finalWinner != 0)
             return season.finalWinner == team ? 1 : 2;
