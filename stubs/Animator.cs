@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator, plain: the named state that Play or SetTrigger makes current, its time,
-// parameters, and animation events (AddEvent is the stand-in's own, standing for events placed on clips).
+// and animation events (AddEvent is the stand-in's own, standing for events placed on clips).
 // "Stand", "Run" and "Walk" loop; every other state ends after a 1 s clip and the animator returns to "Stand".
 using System;
 using System.Collections.Generic;
@@ -31,11 +31,9 @@ namespace UnityEngine
         }
 
         public Avatar avatar;
-        public float speed = 1f;
         List<AnimEvent> events = new List<AnimEvent>();
         [NonSerialized] string m_State = DefaultState;
         [NonSerialized] float m_StateTime;
-        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         static bool Loops(string state) { return state == "Stand" || state == "Run" || state == "Walk"; }
 
@@ -45,41 +43,27 @@ namespace UnityEngine
             events.Add(new AnimEvent { stateName = stateName, time = time, methodName = methodName });
         }
 
-        /// <summary>Makes the state current; the state already playing goes on unless a normalizedTime is given.</summary>
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        /// <summary>Makes the state current; the state already playing goes on.</summary>
+        public void Play(string stateName, int layer = -1)
         {
-            if (float.IsNegativeInfinity(normalizedTime))
-            {
-                if (m_State == stateName) return;
-                normalizedTime = 0f;
-            }
+            if (m_State == stateName) return;
             m_State = stateName;
-            m_StateTime = normalizedTime * ClipLength;
+            m_StateTime = 0f;
         }
 
-        public void SetTrigger(string name)
-        {
-            parameters[name] = true;
-            if (m_State != name)
-            {
-                m_State = name;
-                m_StateTime = 0f;
-            }
-            parameters[name] = false; // consumed by the transition
-        }
+        /// <summary>Makes the state of that name current at once (the trigger is consumed by the transition).</summary>
+        public void SetTrigger(string name) { Play(name); }
 
-        public void ResetTrigger(string name) { parameters[name] = false; }
+        // parameters drive no transition in this plain animator: they are taken and not kept
+        public void ResetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
+        public void SetInteger(string name, int value) { }
 
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-
-        /// <summary>Back to the default state with parameters cleared.</summary>
+        /// <summary>Back to the default state.</summary>
         public void Rebind()
         {
             m_State = DefaultState;
             m_StateTime = 0f;
-            parameters.Clear();
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -90,7 +74,7 @@ namespace UnityEngine
         internal void Step(float dt)
         {
             float before = m_StateTime;
-            float after = before + dt * speed;
+            float after = before + dt;
             string state = m_State;
             m_StateTime = after;
             foreach (AnimEvent e in events.ToArray())

@@ -1,5 +1,5 @@
 // Stand-in for Unity's audio: no sound is played. AudioClip (blank placeholders through AudioClip.Create),
-// AudioSource (keeps clip, volume, loop, pitch; "plays" for the clip's length in real time), AudioListener.
+// AudioSource (keeps clip, volume, loop; "plays" for the clip's length in real time), AudioListener.
 using System;
 
 namespace UnityEngine
@@ -27,7 +27,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
         /// <summary>Starts playing when the source is enabled on an active object (if it has a clip).</summary>
         public bool playOnAwake = true;
@@ -42,7 +41,7 @@ namespace UnityEngine
                 if (!m_Playing || clip == null) return false;
                 float elapsed = Time.realtimeSinceStartup - m_StartRealtime;
                 if (elapsed < 0f) return false;
-                return loop || elapsed * Math.Abs(pitch) < clip.length;
+                return loop || elapsed < clip.length;
             }
         }
 
@@ -56,10 +55,6 @@ namespace UnityEngine
         {
             m_Playing = true;
             m_StartRealtime = Time.realtimeSinceStartup + delay;
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
         }
 
         public void Stop() { m_Playing = false; }
@@ -80,6 +75,5 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 }

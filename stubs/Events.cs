@@ -13,14 +13,6 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate d) { listeners.Add(d); }
 
-        protected void Remove(Delegate d)
-        {
-            int i = listeners.FindIndex(x => x.Equals(d));
-            if (i >= 0) listeners.RemoveAt(i);
-        }
-
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         /// <summary>A copy whose listeners on Unity objects are rebuilt on the objects remap gives.</summary>
         internal UnityEventBase CloneRemapped(Func<Object, Object> remap)
         {
@@ -63,7 +55,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
 
         public void Invoke()
         {

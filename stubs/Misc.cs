@@ -15,11 +15,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(message ?? "Null"); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Console.Out.WriteLine(message ?? "Null"); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Out.WriteLine(message ?? "Null"); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Out.WriteLine(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace); }
     }
 
@@ -165,10 +161,8 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int level;
-
-        public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
+        /// <summary>The stand-in has one quality level, the first.</summary>
+        public static int GetQualityLevel() { return 0; }
     }
 
     public static class Screen

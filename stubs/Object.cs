@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public static implicit operator bool(Object o) { return IsAlive(o); }
-
         public override bool Equals(object other)
         {
             Object o = other as Object;
@@ -95,11 +93,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         // register = false: built by Instantiate, which registers and wakes the clone once it is complete
         internal GameObject(string name, bool register)
         {
@@ -111,7 +104,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
 
         internal void ReplaceTransform(Transform t)
         {
@@ -165,22 +157,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            Component c = AddComponentSilently(componentType);
-            if (registered)
-            {
-                Host.Track(c);
-                if (activeInHierarchy) Host.WakeComponent(c);
-            }
-            return c;
-        }
-
-        internal Component AddComponentSilently(Type componentType)
-        {
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
-            }
             if (componentType == typeof(RectTransform) || componentType == typeof(Transform))
             {
                 // a GameObject has one transform; asking for a RectTransform turns it into one, as Unity's UI does
@@ -190,6 +166,11 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
             components.Add(c);
+            if (registered)
+            {
+                Host.Track(c);
+                if (activeInHierarchy) Host.WakeComponent(c);
+            }
             return c;
         }
 
@@ -285,17 +266,6 @@ namespace UnityEngine
                 }
             }
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]

@@ -18,29 +18,14 @@ namespace UnityEngine
     {
         public float bounciness;
 
-        public PhysicMaterial() { name = string.Empty; }
         public PhysicMaterial(string name) { this.name = name; }
     }
 
     public class Collider : Component
     {
-        bool m_Enabled = true;
         PhysicMaterial m_Material;
 
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
-        public PhysicMaterial sharedMaterial { get { return m_Material; } set { m_Material = value; } }
-
-        /// <summary>The collider's material (made on first use when none is set).</summary>
-        public PhysicMaterial material
-        {
-            get
-            {
-                if (m_Material == null) m_Material = new PhysicMaterial("Default (Instance)");
-                return m_Material;
-            }
-            set { m_Material = value; }
-        }
+        public PhysicMaterial material { get { return m_Material; } set { m_Material = value; } }
 
         internal float Bounciness { get { return m_Material == null ? 0f : m_Material.bounciness; } }
     }
@@ -48,7 +33,6 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public float radius = 0.5f;
-        public Vector3 center = Vector3.zero;
     }
 
     public class BoxCollider : Collider
@@ -112,7 +96,7 @@ namespace UnityEngine
         }
 
         /// <summary>Ray against the box in its local space (slab test); distance in world units.</summary>
-        internal bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
+        internal bool Raycast(Ray ray, out RaycastHit hit)
         {
             hit = new RaycastHit();
             Vector3 o = ToLocal(ray.origin);
@@ -135,10 +119,8 @@ namespace UnityEngine
             }
             if (tMax < 0) return false;
             float t = tMin >= 0 ? tMin : 0f;
-            if (t > maxDistance) return false;
             hit.point = ToWorld(o + d * t);
             hit.distance = (hit.point - ray.origin).magnitude;
-            hit.collider = box;
             return true;
         }
     }
@@ -150,28 +132,23 @@ namespace UnityEngine
         public float mass = 1f;
         public float drag;
         public float angularDrag = 0.05f;
-        public bool useGravity = true;
         public bool isKinematic;
         public float maxAngularVelocity = 7f;
         [NonSerialized] internal Vector3 pendingVelocity;
         [NonSerialized] internal Vector3 pendingAngular;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Vector3 position { get { return transform.position; } }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
         {
-            pendingVelocity += Change(force, mode);
+            pendingVelocity += Change(new Vector3(x, y, z), mode);
         }
-
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
 
         /// <summary>Inertia is taken as the mass (a unit inertia tensor scaled by mass).</summary>
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force)
         {
-            pendingAngular += Change(torque, mode);
+            pendingAngular += Change(new Vector3(x, y, z), mode);
         }
-
-        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddTorque(new Vector3(x, y, z), mode); }
 
         // velocity change this force makes over one physics step
         Vector3 Change(Vector3 f, ForceMode mode)
@@ -190,19 +167,14 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public Vector3 relativeVelocity;
 
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
         public float distance;
-        public Collider collider;
-
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public static class Physics
@@ -214,17 +186,15 @@ namespace UnityEngine
 
         internal static void ResetState() { touching.Clear(); }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
-
         /// <summary>The nearest BoxCollider hit along the ray.</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
             bool any = false;
             foreach (BoxShape box in ActiveBoxes())
             {
                 RaycastHit h;
-                if (box.Raycast(ray, maxDistance, out h) && (!any || h.distance < hitInfo.distance))
+                if (box.Raycast(ray, out h) && (!any || h.distance < hitInfo.distance))
                 {
                     hitInfo = h;
                     any = true;
@@ -237,11 +207,10 @@ namespace UnityEngine
         {
             List<BoxShape> list = new List<BoxShape>();
             foreach (BoxCollider box in Host.boxes)
-                if (!box.destroyed && box.enabled && box.gameObject.activeInHierarchy) list.Add(new BoxShape(box));
+                if (!box.destroyed && box.gameObject.activeInHierarchy) list.Add(new BoxShape(box));
             return list;
         }
 
-        /// <summary>One physics step: integrate every non-kinematic body, then sphere-box contacts.</summary>
         /// <summary>One physics step: integrate every non-kinematic body, resolve sphere-box contacts, then
         /// send OnCollisionEnter for the contacts that began. Each body moves in world space on its own (as a
         /// ragdoll's bones do): new poses are worked out for all bodies first and written parents first, so
@@ -275,7 +244,7 @@ namespace UnityEngine
                 rb.angularVelocity += rb.pendingAngular;
                 rb.pendingVelocity = Vector3.zero;
                 rb.pendingAngular = Vector3.zero;
-                if (rb.useGravity) rb.velocity += gravity * dt;
+                rb.velocity += gravity * dt;
                 rb.velocity *= 1f / (1f + rb.drag * dt);
                 rb.angularVelocity *= 1f / (1f + rb.angularDrag * dt);
                 float w = rb.angularVelocity.magnitude;
@@ -285,7 +254,7 @@ namespace UnityEngine
                 if (w > 0f) rotations[i] = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity / w) * rotations[i];
             }
 
-            List<KeyValuePair<Collision, GameObject>> began = Contacts(bodies, positions, rotations, approach);
+            List<KeyValuePair<Collision, GameObject>> began = Contacts(bodies, positions, approach);
 
             for (int i = 0; i < bodies.Count; i++)
             {
@@ -312,7 +281,7 @@ namespace UnityEngine
 
         /// <summary>Pushes each body's spheres out of the boxes (on its new pose) and turns its velocity into
         /// the box round by the box's bounciness; answers the collisions that began, for both objects.</summary>
-        static List<KeyValuePair<Collision, GameObject>> Contacts(List<Rigidbody> bodies, Vector3[] positions, Quaternion[] rotations, Vector3[] approach)
+        static List<KeyValuePair<Collision, GameObject>> Contacts(List<Rigidbody> bodies, Vector3[] positions, Vector3[] approach)
         {
             List<KeyValuePair<Collision, GameObject>> began = new List<KeyValuePair<Collision, GameObject>>();
             List<BoxShape> boxes = ActiveBoxes();
@@ -325,8 +294,8 @@ namespace UnityEngine
                 foreach (Component comp in rb.gameObject.components)
                 {
                     SphereCollider sphere = comp as SphereCollider;
-                    if (sphere == null || sphere.destroyed || !sphere.enabled) continue;
-                    Vector3 c = positions[i] + rotations[i] * Vector3.Scale(scale, sphere.center);
+                    if (sphere == null || sphere.destroyed) continue;
+                    Vector3 c = positions[i];
                     float r = sphere.radius * maxScale;
                     foreach (BoxShape shape in boxes)
                     {
@@ -354,7 +323,6 @@ namespace UnityEngine
                         now.Add(pair);
                         positions[i] += n * push;
                         c += n * push;
-                        Vector3 relative = rb.velocity;
                         float into = Vector3.Dot(rb.velocity, n);
                         // as Unity's Physics.bounceThreshold (2): a body that came in slower than that (at the start
                         // of the step, before this step's forces) comes to rest instead of bouncing
@@ -362,8 +330,8 @@ namespace UnityEngine
                         if (into < 0f) rb.velocity -= n * into * (1f + (bounces ? box.Bounciness : 0f));
                         if (!touching.Contains(pair))
                         {
-                            began.Add(new KeyValuePair<Collision, GameObject>(new Collision { collider = box, relativeVelocity = relative }, rb.gameObject));
-                            began.Add(new KeyValuePair<Collision, GameObject>(new Collision { collider = sphere, relativeVelocity = relative }, box.gameObject));
+                            began.Add(new KeyValuePair<Collision, GameObject>(new Collision { collider = box }, rb.gameObject));
+                            began.Add(new KeyValuePair<Collision, GameObject>(new Collision { collider = sphere }, box.gameObject));
                         }
                     }
                 }

@@ -120,7 +120,6 @@ namespace UnityEngine
                 Instance();
                 return (Material[])m_Materials.Clone();
             }
-            set { m_Materials = (Material[])value.Clone(); m_Instanced = true; }
         }
 
         void Instance()
@@ -154,10 +153,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [NonSerialized] bool m_Playing;
-
-        public bool isPlaying { get { return m_Playing; } }
-        public void Play() { m_Playing = true; }
+        public void Play() { }
     }
 
     public class Camera : Behaviour

@@ -76,11 +76,7 @@ namespace UnityEngine
         }
 
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return m_Parent; } }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
