@@ -30,14 +30,9 @@ public class FrameworkTests : IDisposable
         return path;
     }
 
-    static MenuManager Manager()
-    {
-        return Harness.Find<MenuManager>("MenuManager");
-    }
-
     static bool MainMenuUp()
     {
-        return Application.loadedLevelName == "Menu" && Manager() != null && Manager().CurrentMenu != null;
+        return Application.loadedLevelName == "Menu" && Harness.CurrentMenu() != null;
     }
 
     // Starts at the loading screen with the given server settings and runs until the main menu is up.
@@ -60,7 +55,7 @@ public class FrameworkTests : IDisposable
     public void LoadingReachesMainMenuWithoutPatchServer()
     {
         LoadToMainMenu(string.Empty, string.Empty);
-        Assert.IsType<MenuMain>(Manager().CurrentMenu);
+        Assert.IsType<MenuMain>(Harness.CurrentMenu());
         Assert.False(GameEngineSingleton<Patch>.Instance.hasDownloaded);
         Assert.Contains("MenuLoading: Patch failed to download", log.ToString());
     }
@@ -115,10 +110,8 @@ public class FrameworkTests : IDisposable
         Harness.Start("Menu");
         Host.RunFrame();
         Harness.Press("ButtonAudio");
-        string data = Application.persistentDataPath;
 
-        Host.Reset();
-        Application.persistentDataPath = data;
+        Harness.Restart();
         Application.LoadLevel("Menu");
         Host.RunFrames(2);
         Assert.True(GameEngineAudio.Instance.muteAllAudio);
@@ -142,7 +135,7 @@ public class FrameworkTests : IDisposable
     public void NewerVersionShowsDialogLeadingToGameModes()
     {
         ReopenMainMenuAfterPlatformAnswers("1.10", "UPDATE_AVAILABLE");
-        Dialog dialog = Assert.IsType<Dialog>(Manager().CurrentMenu);
+        Dialog dialog = Assert.IsType<Dialog>(Harness.CurrentMenu());
         Assert.Equal(LocalizationManager.Instance.GetText("New Version Title"), dialog.labelTitle.text);
         Assert.Equal("新版本", dialog.labelTitle.text);
         Assert.Equal("开始游戏", dialog.labelButtonLeft.text);
@@ -150,7 +143,7 @@ public class FrameworkTests : IDisposable
 
         dialog.panelButtonLeft.GetComponent<Button>().onClick.Invoke();
         Host.RunFrame();
-        Assert.IsType<MenuGameMode>(Manager().CurrentMenu);
+        Assert.IsType<MenuGameMode>(Harness.CurrentMenu());
     }
 
     [Theory]
@@ -161,7 +154,7 @@ public class FrameworkTests : IDisposable
     {
         ReopenMainMenuAfterPlatformAnswers(version, status);
         Assert.Equal(version, GameEngine.platformResponse.versionInformation.desktop.version);
-        Assert.IsType<MenuMain>(Manager().CurrentMenu);
+        Assert.IsType<MenuMain>(Harness.CurrentMenu());
     }
 
     [Fact]
@@ -169,7 +162,7 @@ public class FrameworkTests : IDisposable
     {
         LoadToMainMenu(string.Empty, "file:///nonexistent/platform.json");
         Assert.Equal(PlayerProfile.VERSION, GameEngine.platformResponse.versionInformation.desktop.version);
-        Assert.IsType<MenuMain>(Manager().CurrentMenu);
+        Assert.IsType<MenuMain>(Harness.CurrentMenu());
     }
 
     [Fact]
@@ -197,7 +190,7 @@ public class FrameworkTests : IDisposable
         StartMatch();
         Hud hud = Harness.Find<Hud>("Hud");
         Assert.True(Host.RunUntil(() => log.ToString().Contains("Advertisement.Show"), 60 * 60 * 10));
-        Assert.Same(hud.menuPause, Manager().CurrentMenu);
+        Assert.Same(hud.menuPause, Harness.CurrentMenu());
         Assert.Equal("HalfTime", GameEngine.Instance.location);
     }
 
@@ -211,8 +204,8 @@ public class FrameworkTests : IDisposable
         Assert.Equal("XInput Controller", GameEngineInput.Instance.GetControllerName());
 
         Input.SetJoystickNames(new string[] { string.Empty });
-        Assert.True(Host.RunUntil(() => Manager().CurrentMenu is DialogTutor, 10));
-        Assert.Equal("CONTROLLER DISCONNECTED", ((DialogTutor)Manager().CurrentMenu).labelHeader.text);
+        Assert.True(Host.RunUntil(() => Harness.CurrentMenu() is DialogTutor, 10));
+        Assert.Equal("CONTROLLER DISCONNECTED", ((DialogTutor)Harness.CurrentMenu()).labelHeader.text);
         Assert.False(GameEngineInput.Instance.IsControllerConnected());
         Assert.True(Game.IsPause());
     }
@@ -224,11 +217,9 @@ public class FrameworkTests : IDisposable
         for (int i = 0; i < 3; i++)
             GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementFirstGoal);
         GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementPenaltyGoal);
-        string data = Application.persistentDataPath;
 
         // after a restart the stored achievement is still known
-        Host.Reset();
-        Application.persistentDataPath = data;
+        Harness.Restart();
         GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementFirstGoal);
         Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Social.ReportProgress: " + Defs.achievementFirstGoal + " 100"));
         Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Social.ReportProgress: " + Defs.achievementPenaltyGoal));
@@ -254,10 +245,8 @@ public class FrameworkTests : IDisposable
         plist.setInt("Score", 15);
         GameEngineStorage.Instance.Save();
         plist.setInt("Unsaved", 1);
-        string data = Application.persistentDataPath;
 
-        Host.Reset();
-        Application.persistentDataPath = data;
+        Harness.Restart();
         plist = GameEngineStorage.Instance.plist;
         Assert.Equal(15, plist.getInt("Score", 0));
         Assert.Equal("玩家", plist.getString("Name", null));

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -26,7 +25,7 @@ public class KickAndTripTests
         Harness.Start("Game");
         Host.RunFrames(70);
         Game game = Harness.Find<Game>("Game");
-        Stick stick = ((Stick[])typeof(Game).GetField("stick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game))[5];
+        Stick stick = Harness.Sticks(game)[5];
         while (stick.trip != 1)
         {
             stick.trip = 0;

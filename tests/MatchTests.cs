@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,19 +6,17 @@ public class MatchTests
 {
     static Game Match(int players = 1, bool autoRun = false, bool touch = false)
     {
-        Harness.Start("Game");
+        Harness.StartMatch("QuickGame", pp =>
+        {
+            pp.time = 0;
+            pp.autoRun = autoRun;
+            pp.players = players;
+            for (int i = 0; i < 4; i++)
+                pp.playersTeam[i] = i >= players ? Game.Team.NotSet : (i % 2 == 0 ? Game.Team.Team1 : Game.Team.Team2);
+        });
+        // Joypad reads the touch screen in its Awake: the scene is loaded again.
         Input.touchSupported = touch;
-        PlayerProfile pp = PlayerProfile.Instance;
-        pp.selectedGameModeDefinition = pp.gameModeDefinitions.Find(x => x.name == "QuickGame");
-        pp.time = 0;
-        pp.level = 1;
-        pp.autoRun = autoRun;
-        pp.players = players;
-        for (int i = 0; i < 4; i++)
-            pp.playersTeam[i] = i >= players ? Game.Team.NotSet : (i % 2 == 0 ? Game.Team.Team1 : Game.Team.Team2);
-        Application.LoadLevel("Game");
-        Host.RunFrames(2);
-        return Harness.Find<Game>("Game");
+        return Harness.Reload();
     }
 
     // Game reads the slot before Joypad updates it, so a release acts in the second frame after.
@@ -50,11 +47,6 @@ public class MatchTests
         return game;
     }
 
-    static Stick[] Sticks(Game game)
-    {
-        return (Stick[])typeof(Game).GetField("stick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-    }
-
     [Fact]
     public void ButtonSkipsIntro()
     {
@@ -69,7 +61,7 @@ public class MatchTests
     public void KeysRunTheControlledStick()
     {
         Game game = OpenPlay();
-        Stick s = Sticks(game)[game.hasCtrl[0]];
+        Stick s = Harness.Sticks(game)[game.hasCtrl[0]];
         float x = s.pos3d.x;
         // towards his own goal, where the computer would not run with the ball
         Input.SetKey(game.side == 1 ? KeyCode.RightArrow : KeyCode.LeftArrow, true);
@@ -93,7 +85,7 @@ public class MatchTests
     {
         Game game = OpenPlay();
         // 20 in front of the opponents' goal (team 1 defends side)
-        Stick holder = Sticks(game)[8];
+        Stick holder = Harness.Sticks(game)[8];
         holder.pos3d = holder.runTo = new Vector3(-game.side * (Game.HALFX - 20), 0, 0);
         Host.RunFrames(5);
         Press(KeyCode.LeftAlt, 10);
@@ -140,7 +132,7 @@ public class MatchTests
     public void Button2Slides()
     {
         Game game = OpenPlay();
-        Stick[] sticks = Sticks(game);
+        Stick[] sticks = Harness.Sticks(game);
         Assert.True(Host.RunUntil(() => game.hasBall >= 11 && sticks[game.hasCtrl[0]].canRun(), 600));
         Input.SetKey(KeyCode.LeftAlt, true);
         Assert.True(Host.RunUntil(() => sticks[game.hasCtrl[0]].slide > 0, 10));
@@ -150,7 +142,7 @@ public class MatchTests
     public void EachLocalPlayerRunsHisStickInHisColour()
     {
         Game game = Kickoff(2);
-        Stick[] sticks = Sticks(game);
+        Stick[] sticks = Harness.Sticks(game);
         Press(KeyCode.LeftControl, 3);
         Host.RunFrames(30);
         Stick one = sticks[game.hasCtrl[0]];
@@ -195,7 +187,7 @@ public class MatchTests
         Game game = Kickoff(1, true);
         Press(KeyCode.LeftControl, 3);
         Assert.True(Host.RunUntil(() => game.hasBall == 8, 300));
-        Stick mate = Sticks(game)[6];
+        Stick mate = Harness.Sticks(game)[6];
         Vector2 p = ScreenPoint(game, mate.pos3d);
         Input.SetTouches(new Touch[] { Finger(0, TouchPhase.Ended, p.x, p.y) });
         Host.RunFrame();
@@ -216,7 +208,7 @@ public class MatchTests
     public void SlideTackleFellsTheHolderWhoGetsUp()
     {
         Game game = OpenPlay();
-        Stick[] sticks = Sticks(game);
+        Stick[] sticks = Harness.Sticks(game);
         GameEngineAnimatedCharacter body = sticks[8].animatedCharacter;
         Animator animator = sticks[8].GetComponent<Animator>();
         // the holder runs into team 2's slide tackle

@@ -126,7 +126,7 @@ public class MenuTests
         Harness.Start("Menu");
         PlayerProfile.Instance.returnToMenuAfterGame = "MenuGameMode";
         Host.RunFrame();
-        Assert.IsType<MenuGameMode>(Manager().CurrentMenu);
+        Assert.IsType<MenuGameMode>(Harness.CurrentMenu());
         Assert.Null(GameObject.Find("MenuMain"));
         Assert.Null(PlayerProfile.Instance.returnToMenuAfterGame);
     }
@@ -137,7 +137,7 @@ public class MenuTests
         Harness.Start("Menu");
         PlayerProfile.Instance.returnToMenuAfterGame = "MenuNowhere";
         Host.RunFrame();
-        Assert.IsType<MenuMain>(Manager().CurrentMenu);
+        Assert.IsType<MenuMain>(Harness.CurrentMenu());
         Assert.Null(PlayerProfile.Instance.returnToMenuAfterGame);
     }
 
@@ -190,7 +190,7 @@ public class MenuTests
         Harness.Press("ButtonQuitMatch");
         Host.RunFrames(2);
         Assert.Equal("Menu", Application.loadedLevelName);
-        Assert.IsType<MenuMain>(Manager().CurrentMenu);
+        Assert.IsType<MenuMain>(Harness.CurrentMenu());
     }
 
     [Fact]
@@ -203,7 +203,7 @@ public class MenuTests
         Vector3 live = ball.position;
 
         Harness.Press("ButtonRecord");
-        Assert.IsType<MenuRecord>(Manager().CurrentMenu);
+        Assert.IsType<MenuRecord>(Harness.CurrentMenu());
         Assert.True(Game.playbackModeActive);
         int size = Game.recorder.RecordSize();
         var shown = new System.Collections.Generic.HashSet<Vector3>();
@@ -220,7 +220,7 @@ public class MenuTests
         Harness.Press("ButtonRecordBack");
         Assert.False(Game.playbackModeActive);
         Assert.False(Game.IsPause());
-        Assert.Null(Manager().CurrentMenu);
+        Assert.Null(Harness.CurrentMenu());
         Assert.Equal(live, ball.position);
     }
 
@@ -238,11 +238,11 @@ public class MenuTests
 
         Hud hud = Harness.Find<Hud>("Hud");
         hud.ShowSeasonDoneMenu();
-        Assert.Same(hud.menuSeasonDone, Manager().CurrentMenu);
+        Assert.Same(hud.menuSeasonDone, Harness.CurrentMenu());
         Assert.Equal("第1名", hud.menuSeasonDone.labelResult.text);
 
         Harness.Press("ButtonContinue");
-        Assert.Same(hud.menuPause, Manager().CurrentMenu);
+        Assert.Same(hud.menuPause, Harness.CurrentMenu());
         Assert.Equal("MenuStats", GameEngine.Instance.location);
         Assert.Null(GameObject.Find("ButtonResume"));
     }

@@ -10,59 +10,6 @@ using Xunit;
 /// </summary>
 public class ProfileTests
 {
-    static readonly float[] periodEnds = { 0, 45, 90, 105, 120 };
-
-    // The Game scene as a menu starts it: the profile set between the scene's Awake and Start,
-    // one player for Team1, normal level, 2 minutes.
-    internal static Game StartMatch(string mode, Action<PlayerProfile> setup = null)
-    {
-        Harness.Start("Game");
-        PlayerProfile pp = PlayerProfile.Instance;
-        pp.selectedGameModeDefinition = pp.gameModeDefinitions.Find(x => x.name == mode);
-        pp.time = 4;
-        pp.level = 1;
-        pp.players = 1;
-        pp.playersTeam[0] = Game.Team.Team1;
-        if (setup != null) setup(pp);
-        Host.RunFrame();
-        return Harness.Find<Game>("Game");
-    }
-
-    internal static Game Reload()
-    {
-        Application.LoadLevel("Game");
-        Host.RunFrames(2);
-        return Harness.Find<Game>("Game");
-    }
-
-    // Runs the match until done, each period skipped to its last minute; score1 >= 0 holds the
-    // score there. The player resumes from the half-time pause.
-    internal static bool Play(Game game, Func<bool> done, int score1 = -1, int score2 = -1)
-    {
-        for (int i = 0; i < 20000; i++)
-        {
-            if (done()) return true;
-            if (game.period >= 1 && game.period <= 4 && game.end == 0)
-            {
-                Game.time = Mathf.Max(Game.time, (periodEnds[game.period] - 1) * 3600);
-                if (score1 >= 0)
-                {
-                    game.stat_score[1] = score1;
-                    game.stat_score[2] = score2;
-                }
-            }
-            if (Game.IsPause() && GameObject.Find("ButtonResume") != null)
-                Harness.Press("ButtonResume");
-            Host.RunFrame();
-        }
-        return false;
-    }
-
-    internal static bool PlayToEnd(Game game, int score1, int score2)
-    {
-        return Play(game, () => game.endMatch >= 3, score1, score2);   // the menu after the match is open
-    }
-
     // Puts the ball into a goal while it is in play.
     static void ScoreGoal(Game game, Game.Team scorer)
     {
@@ -90,7 +37,7 @@ public class ProfileTests
         // The alternative kits: kit 1's pants colour becomes the shirt, and kit 2's.
         pp.teamColors = new int[] { 2, 3 };
         pp.selectedTeam2 = pp.teamDefinitions[5];
-        Reload();
+        Harness.Reload();
         hud = Harness.Find<Hud>("Hud");
         Assert.Equal(pp.selectedTeam1.colPants1, hud.teamColor1.color);
         Assert.Equal(pp.teamDefinitions[5].colPants2, hud.teamColor2.color);
@@ -100,7 +47,7 @@ public class ProfileTests
     [Fact]
     public void PartyQuickGameCountsThePartyPlayersGoalsAndShowsItsRank()
     {
-        Game game = StartMatch("PartyQuickGame", pp =>
+        Game game = Harness.StartMatch("PartyQuickGame", pp =>
         {
             pp.partyPlayers[0].goalsSelfRound = 1;
             pp.partyPlayer = pp.partyPlayers[2];
@@ -127,17 +74,17 @@ public class ProfileTests
     [Fact]
     public void WonQuickGameKeepsGoldLostSilverAndAWinSubmitsAScore()
     {
-        Game game = StartMatch("QuickGame");
+        Game game = Harness.StartMatch("QuickGame");
         PlayerProfile pp = PlayerProfile.Instance;
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();
         Console.SetOut(log);
         try
         {
-            Assert.True(PlayToEnd(game, 0, 2));
+            Assert.True(Harness.PlayToEnd(game, 0, 2));
             Assert.Equal(SeasonManager.Trophy.Silver, SeasonManager.Instance.getTrophy(pp.selectedGameModeDefinition, pp.selectedTeam1));
             Assert.DoesNotContain("Social.ReportScore", log.ToString());
-            Assert.True(PlayToEnd(Reload(), 3, 0));
+            Assert.True(Harness.PlayToEnd(Harness.Reload(), 3, 0));
         }
         finally
         {
@@ -162,9 +109,7 @@ public class ProfileTests
         GameEngineStorage.Instance.Save();
         SeasonManager.Instance.simuRound(league, pp.teamDefinitions[0], pp.teamDefinitions[3], Game.Team.Team1, 2, 1);
 
-        string path = Application.persistentDataPath;
-        Host.Reset();
-        Application.persistentDataPath = path;
+        Harness.Restart();
 
         pp = PlayerProfile.Instance;
         Assert.Equal(7, pp.partyPlayers[3].goalsSelfTotal);
@@ -177,13 +122,12 @@ public class ProfileTests
     [Fact]
     public void TutorialShowsItsHintsOneAfterAnother()
     {
-        StartMatch("Tutorial");
-        MenuManager menuManager = Harness.Find<MenuManager>("MenuManager");
+        Harness.StartMatch("Tutorial");
         string[] hints = new string[3];
         for (int i = 0; i < hints.Length; i++)
         {
-            Assert.True(Host.RunUntil(() => menuManager.CurrentMenu is DialogTutor, 600));
-            hints[i] = ((DialogTutor)menuManager.CurrentMenu).labelTitle.text;
+            Assert.True(Host.RunUntil(() => Harness.CurrentMenu() is DialogTutor, 600));
+            hints[i] = ((DialogTutor)Harness.CurrentMenu()).labelTitle.text;
             Assert.True(Game.IsPause());
             Harness.Press("ButtonLeft");
             Assert.True(Host.RunUntil(() => !Game.IsPause(), 600));
@@ -195,7 +139,7 @@ public class ProfileTests
     [Fact]
     public void SpacePlaysWithFewSticksAndNoOuts()
     {
-        Game game = StartMatch("Space");
+        Game game = Harness.StartMatch("Space");
         Assert.Equal(10, Array.FindAll(UnityEngine.Object.FindObjectsOfType<Stick>(), x => x.active).Length);
         Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
         Harness.Find<Ball>("Ball").reset(0, 0.5f, Game.HALFZ + 2);
@@ -206,9 +150,9 @@ public class ProfileTests
     [Fact]
     public void ShootoutFillsItsBoardUntilATeamHasWon()
     {
-        Game game = StartMatch("Shootout");
+        Game game = Harness.StartMatch("Shootout");
         Hud hud = Harness.Find<Hud>("Hud");
-        Assert.True(Play(game, () => game.endMatch >= 3));
+        Assert.True(Harness.Play(game, () => game.endMatch >= 3));
         Assert.NotEqual(Game.Team.NotSet, game.won);
         int shots = Array.FindAll(hud.hudPenaltiesResult1, x => x.overrideSprite != null).Length
             + Array.FindAll(hud.hudPenaltiesResult2, x => x.overrideSprite != null).Length;
@@ -219,10 +163,10 @@ public class ProfileTests
     [Fact]
     public void DrawnQuickGameGoesToOvertimeThenToAShootout()
     {
-        Game game = StartMatch("QuickGame");
+        Game game = Harness.StartMatch("QuickGame");
         Assert.True(game.overtime);
-        Assert.True(Play(game, () => game.period == 3, 1, 1));
-        Assert.True(Play(game, () => game.shootout != 0, 1, 1));
+        Assert.True(Harness.Play(game, () => game.period == 3, 1, 1));
+        Assert.True(Harness.Play(game, () => game.shootout != 0, 1, 1));
         Assert.Equal(0, game.endMatch);
         Assert.True(Harness.Find<Hud>("Hud").hudPenalties.gameObject.activeSelf);
     }

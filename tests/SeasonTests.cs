@@ -23,7 +23,7 @@ public class SeasonTests
     // The player's next season match with team no, after rounds already entered with that score.
     static Game StartSeasonMatch(string mode, int no, int rounds, int score1, int score2)
     {
-        return ProfileTests.StartMatch(mode, pp =>
+        return Harness.StartMatch(mode, pp =>
         {
             SeasonDefinition def = Season(mode);
             pp.selectedTeam1 = Team(no);
@@ -34,11 +34,6 @@ public class SeasonTests
             }
             pp.selectedTeam2 = seasons.getNextOpponent(def, pp.selectedTeam1);
         });
-    }
-
-    static Menu CurrentMenu()
-    {
-        return Harness.Find<MenuManager>("MenuManager").CurrentMenu;
     }
 
     static Hud hud { get { return Harness.Find<Hud>("Hud"); } }
@@ -54,11 +49,11 @@ public class SeasonTests
             if (round > 1)
             {
                 pp.selectedTeam2 = seasons.getNextOpponent(def, pp.selectedTeam1);
-                game = ProfileTests.Reload();
+                game = Harness.Reload();
             }
             Assert.False(seasons.isSeasonFinished(def));
             Assert.False(game.overtime);
-            Assert.True(ProfileTests.PlayToEnd(game, 2, 0));
+            Assert.True(Harness.PlayToEnd(game, 2, 0));
             List<SeasonTableRow> table = seasons.getTable(def);
             Assert.All(table, row => Assert.Equal(round, row.played));
             Assert.Equal(3 * round, table.Find(x => x.team == 1).points);
@@ -66,7 +61,7 @@ public class SeasonTests
         }
         Assert.True(seasons.isSeasonFinished(def));
         Assert.Equal(1, seasons.getSeasonLastFinishingRank(def));
-        Assert.Same(hud.menuSeasonDone, CurrentMenu());
+        Assert.Same(hud.menuSeasonDone, Harness.CurrentMenu());
     }
 
     [Fact]
@@ -74,11 +69,11 @@ public class SeasonTests
     {
         Game game = StartSeasonMatch("League", 4, 2, 0, 5);
         SeasonDefinition def = Season("League");
-        Assert.True(ProfileTests.PlayToEnd(game, 0, 5));
+        Assert.True(Harness.PlayToEnd(game, 0, 5));
         Assert.True(seasons.isSeasonFinished(def));
         Assert.Equal(4, seasons.getSeasonLastFinishingRank(def));
-        Assert.Same(hud.menuPause, CurrentMenu());
-        Assert.Equal("MenuStats", CurrentMenu().location);
+        Assert.Same(hud.menuPause, Harness.CurrentMenu());
+        Assert.Equal("MenuStats", Harness.CurrentMenu().location);
     }
 
     [Fact]
@@ -89,26 +84,27 @@ public class SeasonTests
         Assert.True(seasons.qualifiedForKOphase(def));
         Assert.False(seasons.isSeasonFinished(def));
         Assert.True(game.overtime);
-        Assert.True(ProfileTests.PlayToEnd(game, 2, 1));
+        Assert.True(Harness.PlayToEnd(game, 2, 1));
         Assert.True(seasons.isSeasonFinished(def));
         Assert.Equal(1, seasons.getSeasonLastFinishingRank(def));
-        Assert.Same(hud.menuSeasonDone, CurrentMenu());
+        Assert.Same(hud.menuSeasonDone, Harness.CurrentMenu());
     }
 
     [Fact]
     public void TeamThatDidNotQualifyIsOutAfterTheGroup()
     {
-        Game game = StartSeasonMatch("EuropeanChampionship", 5, 2, 0, 4);
+        // Third in the group: a top-three place, but out of the final, shows the statistics.
+        Game game = StartSeasonMatch("EuropeanChampionship", 5, 2, 0, 1);
         SeasonDefinition def = Season("EuropeanChampionship");
-        Assert.True(ProfileTests.PlayToEnd(game, 0, 4));
+        Assert.True(Harness.PlayToEnd(game, 1, 0));
         Assert.True(seasons.isSeasonFinished(def));
         Assert.False(seasons.qualifiedForKOphase(def));
         Assert.True(seasons.getSeasonLastFinishingRank(def) > 2);
-        Assert.Same(hud.menuPause, CurrentMenu());
+        Assert.Same(hud.menuPause, Harness.CurrentMenu());
 
         // The next match opens a new group: no knockout, no overtime.
         PlayerProfile.Instance.selectedTeam2 = seasons.getNextOpponent(def, Team(5));
-        game = ProfileTests.Reload();
+        game = Harness.Reload();
         Assert.False(game.overtime);
     }
 
