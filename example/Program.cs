@@ -5,8 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: plays the engine host's part. Loads "Loading", waits for the main menu, presses its
 /// demo button as a player would, and runs the demo match to full time, pressing resume when the
-/// half-time pause menu shows. It prints the HUD's clock (each new match minute) and score, the
-/// statistics screen, then presses Quit and ends at the main menu.
+/// pause menu shows at half time or before overtime. It prints the HUD's clock (each new match
+/// minute) and score, the statistics screen, then presses Quit and ends at the main menu.
 /// </summary>
 public static class Program
 {
@@ -45,7 +45,7 @@ public static class Program
             }
             if (PauseMenuUp() && GameObject.Find("ButtonResume") != null)
             {
-                Console.WriteLine("Half time: pause menu up, pressing Resume.");
+                Console.WriteLine("Break (half time or before overtime): pause menu up, pressing Resume.");
                 Press("ButtonResume");
             }
             // the statistics screen is the pause menu without its resume button

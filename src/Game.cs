@@ -1121,7 +1121,7 @@ public class Game : Photon.MonoBehaviour {
   //-------------------------------------------------------
   void updateTime() {  
     // count time for posession
-    if (hadBall != -1 && start>0 && end == 0) {
+    if (hadBall != -1 && start>0 && end == 0 && !IsPause()) {
       stat_ball[(int)stick[hadBall].team]++;
     }
     
@@ -1293,7 +1293,7 @@ public class Game : Photon.MonoBehaviour {
         end = 0;
         start = 0;
         // Show Advertising on half time
-        if (period == 1 || (overtime && period == 2)) {
+        if (period == 2 || (overtime && period == 3)) {
           GameEngineSingleton<GameEngine>.Instance.location = "HalfTime";
         }
       }
@@ -3600,7 +3600,7 @@ public class Game : Photon.MonoBehaviour {
         if (stick[inx].team == team[j]) {           // human player on that stick's team
           hasCtrl[j] = inx;
           team[j] = Team.NotSet;                    // team already defined
-          j++;
+          break;
         }
       }
     }

@@ -324,7 +324,7 @@ public class Hud : MonoBehaviour
                 if (GameEngineSingleton<GameEngineInput>.Instance.hasTouch)
                     ShowTutorDialog("防守", "使用切换键改变你的控制球员。\n使用滑动按钮硬攻阻止对手。", false);
                 else
-                    ShowTutorDialog("防守", "使用CTRL或.键更改你的控制球员。\n使用ALT或,键进行硬攻阻止对手。", false);
+                    ShowTutorDialog("防守", "使用CTRL或,键更改你的控制球员。\n使用ALT或.键进行硬攻阻止对手。", false);
                 break;
 			case TutorInfo.easyGame:
                 ShowTutorDialog("欢迎", "你正在进行容易难度游戏。\n一旦你熟悉基本操作，\n增加难度体验终极足球乐趣！", false);

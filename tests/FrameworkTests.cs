@@ -211,18 +211,19 @@ public class FrameworkTests : IDisposable
     }
 
     [Fact]
-    public void AchievementIsReportedOnce()
+    public void FirstGoalAchievementIsReportedAtTheNextKickoffOnce()
     {
-        StartMatch();
-        for (int i = 0; i < 3; i++)
-            GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementFirstGoal);
-        GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementPenaltyGoal);
+        Game game = Harness.StartMatch("QuickGame");
+        string first = "Social.ReportProgress: " + Defs.achievementFirstGoal + " 100";
+        Harness.ScoreGoal(game, Game.Team.Team1);
+        Assert.DoesNotContain(first, log.ToString());
+        Assert.True(Host.RunUntil(() => game.goal == 0, 2000));
+        Assert.Single(log.ToString().Split('\n'), l => l.StartsWith(first));
 
-        // after a restart the stored achievement is still known
-        Harness.Restart();
-        GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementFirstGoal);
-        Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Social.ReportProgress: " + Defs.achievementFirstGoal + " 100"));
-        Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Social.ReportProgress: " + Defs.achievementPenaltyGoal));
+        Harness.ScoreGoal(game, Game.Team.Team1);
+        Assert.True(Host.RunUntil(() => game.goal == 0, 2000));
+        Assert.Equal(2, game.stat_score[1]);
+        Assert.Single(log.ToString().Split('\n'), l => l.StartsWith(first));
     }
 
     [Fact]

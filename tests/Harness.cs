@@ -83,6 +83,15 @@ public static class Harness
         return false;
     }
 
+    // Puts the ball into a goal while it is in play.
+    public static void ScoreGoal(Game game, Game.Team scorer)
+    {
+        Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
+        float x = (scorer == Game.Team.Team1 ? -game.side : game.side) * (Game.HALFX + 1);
+        Find<Ball>("Ball").reset(x, 0.5f, 0);
+        Assert.True(Host.RunUntil(() => game.goal != 0, 5));
+    }
+
     public static bool PlayToEnd(Game game, int score1, int score2)
     {
         return Play(game, () => game.endMatch >= 3, score1, score2);   // the menu after the match is open

@@ -58,6 +58,30 @@ public class MatchTests
     }
 
     [Fact]
+    public void EachOfFourLocalPlayersHasAStickOfHisOwnAtKickoff()
+    {
+        Game game = Kickoff(4);
+        Stick[] sticks = Harness.Sticks(game);
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Equal(PlayerProfile.Instance.playersTeam[i], sticks[game.hasCtrl[i]].team);
+            for (int j = 0; j < i; j++)
+                Assert.NotEqual(game.hasCtrl[j], game.hasCtrl[i]);
+        }
+    }
+
+    [Fact]
+    public void PossessionIsHeldWhilePaused()
+    {
+        Game game = OpenPlay();
+        Press(KeyCode.Escape, 1);
+        Assert.True(Game.IsPause());
+        int held = game.stat_ball[1];
+        Host.RunFrames(60);
+        Assert.Equal(held, game.stat_ball[1]);
+    }
+
+    [Fact]
     public void KeysRunTheControlledStick()
     {
         Game game = OpenPlay();

@@ -10,15 +10,6 @@ using Xunit;
 /// </summary>
 public class ProfileTests
 {
-    // Puts the ball into a goal while it is in play.
-    static void ScoreGoal(Game game, Game.Team scorer)
-    {
-        Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
-        float x = (scorer == Game.Team.Team1 ? -game.side : game.side) * (Game.HALFX + 1);
-        Harness.Find<Ball>("Ball").reset(x, 0.5f, 0);
-        Assert.True(Host.RunUntil(() => game.goal != 0, 5));
-    }
-
     [Fact]
     public void QuickGameWithoutMenuShowsTheFirstTwoTeams()
     {
@@ -57,14 +48,14 @@ public class ProfileTests
         Assert.True(hud.partyPlayer[2].gameObject.activeSelf);
         Assert.Equal("玩家3", hud.labelPartyPlayerName[2].text);
 
-        ScoreGoal(game, Game.Team.Team1);
+        Harness.ScoreGoal(game, Game.Team.Team1);
         Host.RunFrame();
         Assert.Equal(1, player.goalsSelfRound);
         Assert.Equal(1, player.goalsSelfTotal);
         Assert.Equal("1st", hud.labelPartyPlayerScore[2].text);
 
         Assert.True(Host.RunUntil(() => game.goal == 0, 2000));
-        ScoreGoal(game, Game.Team.Team2);
+        Harness.ScoreGoal(game, Game.Team.Team2);
         Host.RunFrame();
         Assert.Equal(1, player.goalsOtherRound);
         Assert.Equal(1, player.goalsOtherTotal);
@@ -152,11 +143,14 @@ public class ProfileTests
     {
         Game game = Harness.StartMatch("Shootout");
         Hud hud = Harness.Find<Hud>("Hud");
-        Assert.True(Harness.Play(game, () => game.endMatch >= 3));
+        int shots = 0;  // the shoot-out's last shot: it counts from 1 until the end sets it to 0
+        Assert.True(Harness.Play(game, () => { shots = Math.Max(shots, game.shootout); return game.endMatch >= 3; }));
         Assert.NotEqual(Game.Team.NotSet, game.won);
-        int shots = Array.FindAll(hud.hudPenaltiesResult1, x => x.overrideSprite != null).Length
-            + Array.FindAll(hud.hudPenaltiesResult2, x => x.overrideSprite != null).Length;
-        Assert.True(shots >= 6);
+        Func<Image[], Sprite, int> marked = (slots, mark) => Array.FindAll(slots, x => x.overrideSprite == mark).Length;
+        Assert.Equal(game.stat_score[1], marked(hud.hudPenaltiesResult1, hud.resultGoal));
+        Assert.Equal(game.stat_score[2], marked(hud.hudPenaltiesResult2, hud.resultGoal));
+        Assert.Equal(shots, marked(hud.hudPenaltiesResult1, hud.resultGoal) + marked(hud.hudPenaltiesResult1, hud.resultMiss)
+            + marked(hud.hudPenaltiesResult2, hud.resultGoal) + marked(hud.hudPenaltiesResult2, hud.resultMiss));
         Assert.Equal(game.won == Game.Team.Team1, game.stat_score[1] > game.stat_score[2]);
     }
 
