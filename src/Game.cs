@@ -2365,7 +2365,7 @@ public class Game : Photon.MonoBehaviour {
           for (int i=0; step[i]!=999; i+=2) {
             float x = step[i];
             float y = step[i+1];
-            step[i]   = (int)(Mathf.Cos(dir) * x + Mathf.Sin(dir) * y);
+            step[i]   = (int)(Mathf.Cos(dir) * x - Mathf.Sin(dir) * y);
             step[i+1] = (int)(Mathf.Sin(dir) * x + Mathf.Cos(dir) * y);
           }
                                   
@@ -2565,7 +2565,7 @@ public class Game : Photon.MonoBehaviour {
       float goalZ = 0;
       if (HasCtrl(hasBall)) {       // his horizontal position should influence goalZ
         if (!pp.autoRun) {
-          goalZ = (float)Mathf.Min(joypad.joy.y * 1.75f, 1) * GOALZ*0.9f;
+          goalZ = (float)Mathf.Clamp(joypad.joy.y * 1.75f, -1, 1) * GOALZ*0.9f;
         } else {
           goalZ = ((touchEndNodeSpaceSaved.z>0 ? 1 : -1) * 0.6f + 0.3f * CCRANDOM_MINUS1_1() ) * GOALZ;
         }
@@ -2799,7 +2799,7 @@ public class Game : Photon.MonoBehaviour {
       float goalX = HALFX * side;     // X-cords of your target goal
       float goalZ = 0;
       if (!pp.autoRun && HasCtrl(who)) {       // his horizontal position should influence goalZ
-        goalZ = (float)Mathf.Min(joypad.joy.y * 1.75f, 1) * GOALZ*0.9f;
+        goalZ = (float)Mathf.Clamp(joypad.joy.y * 1.75f, -1, 1) * GOALZ*0.9f;
       } else {  
         if (CCRANDOM_0_1()*1.5f <  pref_offense[team]) {
           goalZ = 3.375f;  

@@ -62,6 +62,8 @@ public class MenuLoading : Menu
 	}
 	private void LoadGame()
 	{
+		if (this.loading) return;
+		this.loading = true;
 		UnityEngine.Application.LoadLevel("Menu");
 	}
 	private System.Collections.IEnumerator LoadOBBFileFromCache()
@@ -103,8 +105,8 @@ public class MenuLoading : Menu
 		}
 		if (this.state == MenuLoading.State.DownloadPatch)
 		{
-			// Timed from entering DownloadPatch, about 300 frames at 60 fps. The state is left
-			// unchanged, so LoadGame may run on later frames, or twice in one frame.
+			// Timed from entering DownloadPatch, about 300 frames at 60 fps. LoadGame loads the
+			// menu scene once, whichever comes first.
 			if (this.stateTime > 5f)
 			{
 				UnityEngine.Debug.Log("MenuLoading: Download Patch timed out");

@@ -112,8 +112,12 @@ public class MatchTests
         Stick holder = Harness.Sticks(game)[8];
         holder.pos3d = holder.runTo = new Vector3(-game.side * (Game.HALFX - 20), 0, 0);
         Host.RunFrames(5);
+        Ball ball = Harness.Find<Ball>("Ball");
+        Input.SetKey(KeyCode.DownArrow, true);   // aiming at the lower post
         Press(KeyCode.LeftAlt, 10);
         Assert.True(Host.RunUntil(() => game.stat_shots[1] == 1, 60));
+        float z = ball.z + ball.dir.z / ball.dir.x * (-game.side * Game.HALFX - ball.x);   // where it crosses the goal line
+        Assert.InRange(z, -Game.GOALZ, 0);
     }
 
     static Touch Finger(int id, TouchPhase phase, float x, float y)
