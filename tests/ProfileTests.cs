@@ -127,6 +127,25 @@ public class ProfileTests
         Assert.Equal(3, new System.Collections.Generic.HashSet<string>(hints).Count);
     }
 
+    // A team2 corner in the tutorial goes to a stick the tutorial leaves inactive. The tutorial's
+    // own rule, team2 holding the ball deep in team1's half, restarts play with a kick-off instead.
+    [Fact]
+    public void TutorialRestartsWithAKickoffAfterTeam1PlaysTheBallOverItsOwnLine()
+    {
+        Game game = Harness.StartMatch("Tutorial");
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.True(Host.RunUntil(() => Harness.CurrentMenu() is DialogTutor, 600));
+            Harness.Press("ButtonLeft");
+        }
+        Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
+        game.hadBall = 9;   // team1's stick played it last
+        Harness.Find<Ball>("Ball").reset(game.side * (Game.HALFX + 1), 0.5f, Game.GOALZ + 3);
+        Assert.True(Host.RunUntil(() => game.out_ == 11, 5));
+        Assert.True(Host.RunUntil(() => game.kickoff != 0, 600));
+        Assert.Equal(0, game.out_);
+    }
+
     [Fact]
     public void SpacePlaysWithFewSticksAndNoOuts()
     {
