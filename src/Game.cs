@@ -3532,7 +3532,7 @@ public class Game : Photon.MonoBehaviour {
   public int   rnd(int min, int max)     { return UnityEngine.Random.Range(min, max); }
   public float CCRANDOM_0_1()            { return UnityEngine.Random.Range(0f, 1.0f); }
   public float CCRANDOM_MINUS1_1()       { return UnityEngine.Random.Range(-1f, 1.0f); }
-  private float CC_DEGREES_TO_RADIANS(float deg) { return deg * 0.017453292f; }
+  private float CC_DEGREES_TO_RADIANS(float deg) { return deg * Mathf.Deg2Rad; }
   
   
   // ------------------------------------------------------------------------------------------------------

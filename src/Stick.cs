@@ -287,9 +287,9 @@ public class Stick : MonoBehaviour
 	{
 		if (rotationFixed)
 			return;
-		// -57.29578 is -180/PI; the sign is flipped because atan2 on x/z runs counter-clockwise
-		// seen from above while Unity yaw runs clockwise.
-		rot3d=-57.29578f*Mathf.Atan2(lookAt.z-pos3d.z,lookAt.x-pos3d.x);
+		// The sign is flipped because atan2 on x/z runs counter-clockwise seen from above while
+		// Unity yaw runs clockwise.
+		rot3d=-Mathf.Rad2Deg*Mathf.Atan2(lookAt.z-pos3d.z,lookAt.x-pos3d.x);
 	}
 	
 	public void DrawShadowsArrows()
@@ -331,7 +331,7 @@ public class Stick : MonoBehaviour
 			// and the team.
 			float rot = (game.side==-1 && team==Game.Team.Team1) || (game.side==1 && team==Game.Team.Team2) ? 0 : 180;
 			if (joypad.joy.x!=0 || joypad.joy.y!=0) {
-				rot=57.29578f* Mathf.Atan2(joypad.joy.x, joypad.joy.y) - 90;
+				rot=Mathf.Rad2Deg* Mathf.Atan2(joypad.joy.x, joypad.joy.y) - 90;
 			}
 			float add=0;
 			if (joypad.ButtonPush(0)) {
