@@ -861,7 +861,7 @@ public class Game : Photon.MonoBehaviour {
       } else {
         // Allow button presses by controlling player or force timeout with real or virtual pass button.
         if (pp.demo || !HasCtrl(hasBall) || timer > 10) {  // start with button, too long processed => just started or started virtual with pass button
-          joypad.button1 = -1;  // virtual button for demo mode, autorun or button timeout
+          joypad.button1 = Joypad.PUSH_END;  // virtual button for demo mode, autorun or button timeout
         }
       }
     }
@@ -1791,7 +1791,7 @@ public class Game : Photon.MonoBehaviour {
     if (pp.autoRun) {
       // allow a second press to lengthen the pass
       if (touchEndNodeSpace.x != 0 || touchEndNodeSpace.y != 0) {
-        joypad.button2 = -1;
+        joypad.button2 = Joypad.PUSH_END;
         touchEndNodeSpaceSaved = touchEndNodeSpace;
       }
     }
@@ -2850,7 +2850,7 @@ public class Game : Photon.MonoBehaviour {
       // check receive timepoints  -------------------------------------------------
       float closestDistance  = 999;
       int   closest          = -1;
-      for (int i=0; i<60; i+=5) {
+      for (int i=0; i<Ball.PREV_STEPS; i+=5) {
         // ball hits goal line on precitable runtime  -> must do erlyer -> -1
         float dist = distance(stick[getBall].pos3d.x, stick[getBall].pos3d.z, ball.preview[i].x, ball.preview[i].z);
         if (stick[getBall].role == Role.Goal) { 
@@ -3002,7 +3002,7 @@ public class Game : Photon.MonoBehaviour {
   //-------------------------------------------------------
   void CheckGoalLine(int who) {
     int goal = -1;
-    for (int i=0; i<60; i+=5) {
+    for (int i=0; i<Ball.PREV_STEPS; i+=5) {
       if (Mathf.Abs(ball.preview[i].x)>HALFX && Mathf.Abs(ball.preview[i].z)<GOALZ*1.2f) { // time to kick goalie?
         goal = i-1;
         break;

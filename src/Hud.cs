@@ -117,7 +117,7 @@ public class Hud : MonoBehaviour
         }
 
         // show replay button?
-        if (PlayerProfile.Instance.selectedGameModeDefinition.recordingSupported && Game.recorder.RecordSize() > 60 /* one second */)
+        if (PlayerProfile.Instance.selectedGameModeDefinition.recordingSupported && Game.recorder.RecordSize() > Recorder.FRAMES_PER_SECOND)
         {
             buttonRecord.gameObject.SetActive(true);
         }
@@ -300,7 +300,7 @@ public class Hud : MonoBehaviour
         // One flag per TutorInfo value before end, so each hint appears at most once per Hud
         // instance.
         if (shownInfo == null)
-            shownInfo = new bool[5];
+            shownInfo = new bool[(int)TutorInfo.end];
         if (shownInfo[(int)info])
             return;
         switch (info)
