@@ -678,19 +678,19 @@ public class Game : Photon.MonoBehaviour {
           }
           timerSound = 0;
         } else if (shootout == 0) {
-          if (side == -1 && ball.x>0) out_ = stick[lastTouch].team == Team.Team1 ? 2 : 10;
-          if (side == -1 && ball.x<0) out_ = stick[lastTouch].team == Team.Team2 ? 1 : 11;
-          if (side == 1  && ball.x<0) out_ = stick[lastTouch].team == Team.Team1 ? 2 : 10;
-          if (side == 1  && ball.x>0) out_ = stick[lastTouch].team == Team.Team2 ? 1 : 11;
+          if (side == -1 && ball.x>0) out_ = stick[lastTouch].team == Team.Team1 ? (int)Out.Goalkick2 : (int)Out.Corner1;
+          if (side == -1 && ball.x<0) out_ = stick[lastTouch].team == Team.Team2 ? (int)Out.Goalkick1 : (int)Out.Corner2;
+          if (side == 1  && ball.x<0) out_ = stick[lastTouch].team == Team.Team1 ? (int)Out.Goalkick2 : (int)Out.Corner1;
+          if (side == 1  && ball.x>0) out_ = stick[lastTouch].team == Team.Team2 ? (int)Out.Goalkick1 : (int)Out.Corner2;
         }
-        if (out_ == 10 || out_ == 11) {
+        if (out_ == (int)Out.Corner1 || out_ == (int)Out.Corner2) {
           PlayWhistle(Whistle.Intervention);
         }
       }
 
       // check for ball out on the short side  -------------------------------------        
       if (ball.z>(HALFZ+BALLD) || ball.z<-(HALFZ+BALLD)) {
-        if (shootout == 0) out_ = stick[lastTouch].team == Team.Team1 ? 21 : 20;   
+        if (shootout == 0) out_ = stick[lastTouch].team == Team.Team1 ? (int)Out.Throwin2 : (int)Out.Throwin1;   
       }
       
       if (isSpace) out_ = 0;
@@ -743,7 +743,7 @@ public class Game : Photon.MonoBehaviour {
             }
           }
         }
-        if ((out_ == 1 || out_ == 2)) {
+        if ((out_ == (int)Out.Goalkick1 || out_ == (int)Out.Goalkick2)) {
           if (!isTutor && !isSpace) { 
             PlayRecordableAudioClip(audioClipCrowdAuuu, Vector3.zero, 1);
           }
@@ -789,24 +789,24 @@ public class Game : Photon.MonoBehaviour {
     
     // ball is out -> wait for the ball to be in mid and restart
     if (out_!=0 && end == 0) {
-      float waitTime = out_==20 || out_==21 ? 1 : 3;
+      float waitTime = out_==(int)Out.Throwin1 || out_==(int)Out.Throwin2 ? 1 : 3;
 
       // Button press on first controller is enough if there are two human controllers
       Team winner = Team.NotSet;
-      if (out_ == 1 || out_ == 10 || out_ == 20) { // team 1 should restart
+      if (out_ == (int)Out.Goalkick1 || out_ == (int)Out.Corner1 || out_ == (int)Out.Throwin1) { // team 1 should restart
         winner = Team.Team1;      
       } else {
         winner = Team.Team2;
       }
       
       if (timer>waitTime || (timer>1 && joypad.ButtonPush(0, true, winner))) {
-        if (out_==1 || out_==2) { 
+        if (out_==(int)Out.Goalkick1 || out_==(int)Out.Goalkick2) { 
           endCam(Reason.OutGoal);
           prepareGoalkick(); 
-        } else if (out_==10 || out_==11) { 
+        } else if (out_==(int)Out.Corner1 || out_==(int)Out.Corner2) { 
           endCam(Reason.OutCorner);
           prepareCorner(); 
-        } else if (out_==20 || out_==21) { 
+        } else if (out_==(int)Out.Throwin1 || out_==(int)Out.Throwin2) { 
           endCam(Reason.OutThrowin);
           prepareThrowin(); 
         }
@@ -1495,13 +1495,13 @@ public class Game : Photon.MonoBehaviour {
     
     float f = side * -1;
     float Z = (outPos.z>0 ? BLOCKZ : -BLOCKZ)*1.2f;    // keep star 20% inside the field  
-    if (out_ == 1) {
+    if (out_ == (int)Out.Goalkick1) {
       ball.reset(-(HALFX-5)*f, 0, Z);
       stick[0].runTo.Set(-(HALFX-0.5f)*f, 0,  Z*0.9f);
       hasBall = 0;  
       hadBall = hasBall;         
       SetCtrl(hasBall);
-    } else if (out_ == 2) {
+    } else if (out_ == (int)Out.Goalkick2) {
       ball.reset((HALFX-5)*f, 0, Z);
       stick[11].runTo.Set((HALFX-0.5f)*f, 0,  Z*0.9f);      
       hasBall = 11;      
@@ -1520,7 +1520,7 @@ public class Game : Photon.MonoBehaviour {
   void prepareCorner() {
     // Adjust direction to team which has out of ball. 
     float f = side * -1;
-    if (out_ == 11) f = -f;
+    if (out_ == (int)Out.Corner2) f = -f;
 
     
     // step back all sticks
@@ -1532,12 +1532,12 @@ public class Game : Photon.MonoBehaviour {
         RunToBase(i);
       } else {
         float back = 0;
-        if ((stick[i].team == Team.Team1 && out_ == 10) || (stick[i].team == Team.Team2 && out_ == 11)) { // outTeam1 goes back to goal
+        if ((stick[i].team == Team.Team1 && out_ == (int)Out.Corner1) || (stick[i].team == Team.Team2 && out_ == (int)Out.Corner2)) { // outTeam1 goes back to goal
           if (stick[i].role == Role.Def) back = (HALFX-2.5f) * f;
           if (stick[i].role == Role.Mid) back = (HALFX+2.5f) * f;
           if (stick[i].role == Role.Off) back = (HALFX-5) * f;
         }
-        if ((stick[i].team == Team.Team1 && out_ == 11) || (stick[i].team == Team.Team2 && out_ == 10)) { // outTeam2 goes to mid
+        if ((stick[i].team == Team.Team1 && out_ == (int)Out.Corner2) || (stick[i].team == Team.Team2 && out_ == (int)Out.Corner1)) { // outTeam2 goes to mid
           if (stick[i].role == Role.Def) back = 10 * f;
           if (stick[i].role == Role.Mid) back = 15 * f;
           if (stick[i].role == Role.Off) back = 15 * f;
@@ -1557,17 +1557,17 @@ public class Game : Photon.MonoBehaviour {
     int sInx = Z > 0 ? 7 : 5;
     if (isSpace) sInx = Z > 0 ? 9 : 8;
     if (isTutor) sInx = Z > 0 ? 6 : 5;
-    if (out_ == 11) sInx+=11;  // team2
+    if (out_ == (int)Out.Corner2) sInx+=11;  // team2
     
     f = side * -1;
-    if (out_ == 10) {
+    if (out_ == (int)Out.Corner1) {
       ball.reset((HALFX-0.5f)*f, 0, Z);
       stick[sInx].runTo.Set((HALFX+0.5f)*f, 0,  Z*1.1f);
       hasBall = sInx; 
       hadBall = hasBall;         
       SetCtrl(hasBall);              // corner stick -> first touch
       SetCtrl(Z < 0 ? 13 : 14);   // next corner stick
-    } else if (out_ == 11) {
+    } else if (out_ == (int)Out.Corner2) {
       ball.reset(-(HALFX-0.5f)*f, 0, Z);
       stick[sInx].runTo.Set(-(HALFX+0.5f)*f, 0,  Z*1.1f);      
       hasBall = sInx; 
@@ -1606,7 +1606,7 @@ public class Game : Photon.MonoBehaviour {
         else if (stick[i].role == Role.Def) back *= 0.7f;
           
         float front = 0;
-        if ((stick[i].team == Team.Team1 && out_ == 20) || (stick[i].team == Team.Team2 && out_ == 21)) { // out side is team2 and ball comes from Team1
+        if ((stick[i].team == Team.Team1 && out_ == (int)Out.Throwin1) || (stick[i].team == Team.Team2 && out_ == (int)Out.Throwin2)) { // out side is team2 and ball comes from Team1
           front = 5;
         } else { // out side Team1 and ball comes from Team2
           front = -2.5f;
@@ -1626,7 +1626,7 @@ public class Game : Photon.MonoBehaviour {
     // take away ball as throwin, stick will run to position
     float X = outPos.x;
     float Z = (outPos.z>0 ? BLOCKZ : -BLOCKZ)*6.0f;  // distance from outPos, keep 20% inside the field  
-    int kStart = (out_ == 20 ? 1 : 12);
+    int kStart = (out_ == (int)Out.Throwin1 ? 1 : 12);
     
     // select the closes team
     float closest = 9999;
@@ -1836,7 +1836,7 @@ public class Game : Photon.MonoBehaviour {
             if (CCRANDOM_0_1() < 0.5f) { 
               passTo = -1;
             } else {   // pick another stick
-              while (passTo==hasBall || !stick[passTo].active) passTo = (int)(CCRANDOM_0_1() * 9.99f) + (goalkick == 1 ? 1 : 12);
+              while (passTo==hasBall || !stick[passTo].active) passTo = (int)(CCRANDOM_0_1() * 9.99f) + (goalkick == (int)Out.Goalkick1 ? 1 : 12);
             }
           }
           
@@ -1892,8 +1892,8 @@ public class Game : Photon.MonoBehaviour {
           lastButtonPushed = joypad.ButtonPushEnd(1) ? 1 : 2;
           lastButtonTime = joypad.buttonPressTime;
         }
-        if ((corner == 10 && joypad.ButtonPushEnd(2)) ||      // team2 pressed head while Cornerkick from team1 
-            (corner == 11 && UnityEngine.Random.value < 0.75)) {    // headshot in 75% for opposite Team 
+        if ((corner == (int)Out.Corner1 && joypad.ButtonPushEnd(2)) ||      // team2 pressed head while Cornerkick from team1 
+            (corner == (int)Out.Corner2 && UnityEngine.Random.value < 0.75)) {    // headshot in 75% for opposite Team 
           header = true;                                  // -> opponent gets fly
         }
         
@@ -1913,7 +1913,7 @@ public class Game : Photon.MonoBehaviour {
               header = true;                                // own stick bounces, is allowed to head 
             }
           } else { // choose a random stick
-            while (passTo==hasBall || !stick[passTo].active) passTo = (int)(CCRANDOM_0_1() * 5.99f) + (corner == 10 ? 5 : 16);
+            while (passTo==hasBall || !stick[passTo].active) passTo = (int)(CCRANDOM_0_1() * 5.99f) + (corner == (int)Out.Corner1 ? 5 : 16);
           }
           
           if (passTo != -1) {
@@ -1950,7 +1950,7 @@ public class Game : Photon.MonoBehaviour {
     }
 
     // throw-in -> player runs forward and gets pass
-    if (who == hasBall && throwin!=0 && throwin!=24 && distToBall(hasBall) < 0.5f*3.3f) { // stick has ball in the hand
+    if (who == hasBall && throwin!=0 && throwin!=(int)Out.ThrowinDone && distToBall(hasBall) < 0.5f*3.3f) { // stick has ball in the hand
       ball.fixedPos = new Vector3((stick[hasBall].animatedCharacter.transformLeftHand.position.x + 
                                    stick[hasBall].animatedCharacter.transformRightHand.position.x) * 0.5f,
                                   ball.y,
@@ -1959,7 +1959,7 @@ public class Game : Photon.MonoBehaviour {
       ball.fixedHeight = (stick[hasBall].animatedCharacter.transformLeftHand.position.y + 
                                stick[hasBall].animatedCharacter.transformRightHand.position.y) * 0.5f;
       
-      if (throwin == 20 || throwin == 21) {       // inverse y movement for back/front toss
+      if (throwin == (int)Out.Throwin1 || throwin == (int)Out.Throwin2) {       // inverse y movement for back/front toss
         stick[hasBall].holdingBall = true;       
       }
     }
@@ -1977,7 +1977,7 @@ public class Game : Photon.MonoBehaviour {
             float disX = 999;
             for (float minDist = 4; disX > BLOCKX * minDist; minDist += 0.1f) {
               throwinPassTo = hasBall;
-              while (throwinPassTo==hasBall || !stick[throwinPassTo].active) throwinPassTo = (int)(CCRANDOM_0_1() * 9.99f) + (throwin == 20 ? 1 : 12);
+              while (throwinPassTo==hasBall || !stick[throwinPassTo].active) throwinPassTo = (int)(CCRANDOM_0_1() * 9.99f) + (throwin == (int)Out.Throwin1 ? 1 : 12);
               disX = dist2Sticks(hasBall, throwinPassTo);
             }
           }
@@ -2013,7 +2013,7 @@ public class Game : Photon.MonoBehaviour {
           hadBall = hasBall;                 // new holder is old runner (corner place)
           hasBall = -1;  
           
-          throwin = 24;                      // do nothing, run to position while beeing ball owner
+          throwin = (int)Out.ThrowinDone;                      // do nothing, run to position while beeing ball owner
           SetCtrl(getBall, joypad.currentJoypad);           // pass back -> first touch
         }
         startCam();
@@ -2022,7 +2022,7 @@ public class Game : Photon.MonoBehaviour {
     }
     
     
-    if (throwin == 24) {  // while player run to position, wait for ball get in
+    if (throwin == (int)Out.ThrowinDone) {  // while player run to position, wait for ball get in
       if (Mathf.Abs(ball.z) < HALFZ && stick[hadBall].throwin == 0) { // thrown after run up ?
         throwin = 0;
         lastButtonPushed = 0;

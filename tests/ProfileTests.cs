@@ -141,7 +141,7 @@ public class ProfileTests
         Assert.True(Host.RunUntil(() => game.start != 0 && game.isGameRunning, 3000));
         game.hadBall = 9;   // team1's stick played it last
         Harness.Find<Ball>("Ball").reset(game.side * (Game.HALFX + 1), 0.5f, Game.GOALZ + 3);
-        Assert.True(Host.RunUntil(() => game.out_ == 11, 5));
+        Assert.True(Host.RunUntil(() => game.out_ == (int)Game.Out.Corner2, 5));
         Assert.True(Host.RunUntil(() => game.kickoff != 0, 600));
         Assert.Equal(0, game.out_);
     }
