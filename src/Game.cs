@@ -448,13 +448,13 @@ public class Game : Photon.MonoBehaviour {
     if (pp.level==2) abil = 0.38f;
     if (pp.level==3) abil = 0.5f;
     
-    pref_goalie [1] = ((float)(pp.selectedTeam1.goal) / 100f) * 0.6f + abil;
-    pref_defense[1] = ((float)(pp.selectedTeam1.defense) / 100f) * 0.6f + abil;
-    pref_offense[1] = ((float)(pp.selectedTeam1.offense) / 100f) * 0.6f + abil;
+    pref_goalie [1] = (pp.selectedTeam1.goal / 100f) * 0.6f + abil;
+    pref_defense[1] = (pp.selectedTeam1.defense / 100f) * 0.6f + abil;
+    pref_offense[1] = (pp.selectedTeam1.offense / 100f) * 0.6f + abil;
     
-    pref_goalie [2] = ((float)(pp.selectedTeam2.goal) / 100f) * 0.6f + abil;
-    pref_defense[2] = ((float)(pp.selectedTeam2.defense) / 100f) * 0.6f + abil;
-    pref_offense[2] = ((float)(pp.selectedTeam2.offense) / 100f) * 0.6f + abil;
+    pref_goalie [2] = (pp.selectedTeam2.goal / 100f) * 0.6f + abil;
+    pref_defense[2] = (pp.selectedTeam2.defense / 100f) * 0.6f + abil;
+    pref_offense[2] = (pp.selectedTeam2.offense / 100f) * 0.6f + abil;
     
     
     // overtime possible?
@@ -1046,7 +1046,7 @@ public class Game : Photon.MonoBehaviour {
     for (int i=0; i<sticks; i++) {
       if (!stick[i].active) {
         int[] co = new int[] {4, 1,8, 3,6, 3,7, 2,9, 5,4, 8,3, 7,1, 4,6, 2,9, 5,2, 3, 0,0,0}; //hintere reihe cl->cr vorne 
-        stick[i].pos3d.x = -18.2f + (float)i * 5 * 0.35f  - co[i] * 5 * 0.02f;
+        stick[i].pos3d.x = -18.2f + i * 5 * 0.35f  - co[i] * 5 * 0.02f;
         stick[i].pos3d.z = -30 + co[i] * 5 * 0.02f + (isTutor ? 1.75f : isSpace ? -1.75f : 0);
         stick[i].runTo = stick[i].pos3d;
         stick[i].doStand();
@@ -2449,7 +2449,7 @@ public class Game : Photon.MonoBehaviour {
           
     // play the ball dribbeling when normal running or receiving or kicking
     if (stick[hasBall].receive!=0) { 
-      dribbel = (float)(Mathf.PI * 0.5f);
+      dribbel = Mathf.PI * 0.5f;
     } else if (dribbel <= Mathf.PI) {
       dribbel += deltaTime * 10;
     } else if (stick[hasBall].run != 0) { 
@@ -2565,7 +2565,7 @@ public class Game : Photon.MonoBehaviour {
       float goalZ = 0;
       if (HasCtrl(hasBall)) {       // his horizontal position should influence goalZ
         if (!pp.autoRun) {
-          goalZ = (float)Mathf.Clamp(joypad.joy.y * 1.75f, -1, 1) * GOALZ*0.9f;
+          goalZ = Mathf.Clamp(joypad.joy.y * 1.75f, -1, 1) * GOALZ*0.9f;
         } else {
           goalZ = ((touchEndNodeSpaceSaved.z>0 ? 1 : -1) * 0.6f + 0.3f * CCRANDOM_MINUS1_1() ) * GOALZ;
         }
@@ -2725,9 +2725,9 @@ public class Game : Photon.MonoBehaviour {
          // Pass accuracy can be better when defender kicks off the ball
         float dis = dist2Sticks(hasBall, passTo);
         dis *= BALLD;
-        float newShootDistance = (float)(0.4f + timeBall * 1);                 // the longer ball owner, the better the shoot is
+        float newShootDistance = 0.4f + timeBall * 1;                 // the longer ball owner, the better the shoot is
         
-        float maxDistance      = (float)(0.6f + pref_offense[team] * 0.5f);    // better offense the better acutal max kick distance
+        float maxDistance      = 0.6f + pref_offense[team] * 0.5f;    // better offense the better acutal max kick distance
         if (stick[hasBall].role == Role.Goal) maxDistance = 0.7f; // limit keeper shot to 14m max, avoid own goals
         if (newShootDistance > maxDistance) newShootDistance = maxDistance;  // clip the bonus for a long dribbel
 
@@ -2757,7 +2757,7 @@ public class Game : Photon.MonoBehaviour {
         stat_passes[(int)stick[hasBall].team] ++;
       } else {                                        // Find new goal into the screen direction with an offset from the player for a max pass distance
         float bx, bz;
-        float newShootDistance = (float)(0.7f + CCRANDOM_0_1() * 0.2f);
+        float newShootDistance = 0.7f + CCRANDOM_0_1() * 0.2f;
         if (HasCtrl(hasBall) ) {
           bx = stick[hasBall].pos3d.x + joypad.joy.x * 5 * 3;
           bz = stick[hasBall].pos3d.z + joypad.joy.y * 5 * 3;
@@ -2799,7 +2799,7 @@ public class Game : Photon.MonoBehaviour {
       float goalX = HALFX * side;     // X-cords of your target goal
       float goalZ = 0;
       if (!pp.autoRun && HasCtrl(who)) {       // his horizontal position should influence goalZ
-        goalZ = (float)Mathf.Clamp(joypad.joy.y * 1.75f, -1, 1) * GOALZ*0.9f;
+        goalZ = Mathf.Clamp(joypad.joy.y * 1.75f, -1, 1) * GOALZ*0.9f;
       } else {  
         if (CCRANDOM_0_1()*1.5f <  pref_offense[team]) {
           goalZ = 3.375f;  
@@ -3453,7 +3453,7 @@ public class Game : Photon.MonoBehaviour {
     } else if (timer > 0.5f && !IsPause() && tutorShown == 2) {
       tutorShown++;
       hud.ShowTutor(Hud.TutorInfo.info2);
-    } else if (hasBall != -1 && (int)stick[hasBall].team == (int)Team.Team2 && tutorShown == 3)  {
+    } else if (hasBall != -1 && stick[hasBall].team == Team.Team2 && tutorShown == 3)  {
       tutorShown++;
       hud.ShowTutor(Hud.TutorInfo.info3);
     }

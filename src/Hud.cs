@@ -377,7 +377,7 @@ public class Hud : MonoBehaviour
                 yield return null;
         }
 
-        DialogTutor dialog = ((GameObject)Object.Instantiate(prefabTutorDialog.gameObject)).GetComponent<DialogTutor>();
+        DialogTutor dialog = Object.Instantiate(prefabTutorDialog.gameObject).GetComponent<DialogTutor>();
         dialog.labelButtonLeft.text = "确定";
         dialog.labelHeader.text = _title;
         dialog.labelTitle.text = _info;
