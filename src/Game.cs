@@ -2557,8 +2557,7 @@ public class Game : Photon.MonoBehaviour {
       }
     }
     if (doPass == SHOT_ && stick[hasBall].kick == 0) {
-      float hig = ball.y > 2.4f ? 1 : 0; // how high is the ball when player wants to shoot it?
-      stick[hasBall].doKick(hig != 0);
+      stick[hasBall].doKick(ball.y > 2.4f); // how high is the ball when player wants to shoot it?
       
     } else if (stick[hasBall].kick!=0 && stick[hasBall].timer > 0.1f) {
       float goalX = HALFX * side;     // X-cords of your target goal
@@ -2810,8 +2809,7 @@ public class Game : Photon.MonoBehaviour {
         }        
       }
       
-      float height = goalZ;
-      ball.shotTo(goalX, height, 1.2f, CCRANDOM_0_1() * 1.2f < pref_offense[team], false);          // Shooting to the goal
+      ball.shotTo(goalX, goalZ, 1.2f, CCRANDOM_0_1() * 1.2f < pref_offense[team], false);          // Shooting to the goal
       stat_shots[(int)stick[who].team]++;
       
       if (!isTutor && !isSpace) {
@@ -3470,13 +3468,11 @@ public class Game : Photon.MonoBehaviour {
   // -------------------------------------------------------------------------
 // public overload getters
   public static float deltaTimeFactor { get {
-    float factor = deltaTime / (1f/60);  // > 1 => frame took too long, < 1 frame was faster than normal
-    return factor; 
+    return deltaTime / (1f/60);  // > 1 => frame took too long, < 1 frame was faster than normal
     } 
   }
   public static float deltaTime {  get {
-    float ret = Time.deltaTime;
-    return ret; 
+    return Time.deltaTime;
     } 
   }
   public float distToRunTo(Stick stick) {
@@ -3652,9 +3648,8 @@ public class Game : Photon.MonoBehaviour {
 	public static float angleDiff(Stick stick, float point1x, float point1y, float point2x, float point2y) {
     // subract stick-center from points so that I can compare the angle from the player 
     // (regardless where is is on the pitch, the compare happens from orign
-    float angle  = Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z), 
+    return Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z), 
                                           new Vector2(point2x    - stick.pos3d.x, point2y    - stick.pos3d.z));
-    return angle;
     
     }
     

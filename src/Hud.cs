@@ -77,11 +77,8 @@ public class Hud : MonoBehaviour
         uiTeam1.text = nameHome;
         uiTeam2.text = nameAway;
 
-        Color color = Color.white;
-        color = PlayerProfile.Instance.GetTeamColor(0);
-        teamColor1.color = color;
-        color = PlayerProfile.Instance.GetTeamColor(1);
-        teamColor2.color = color;
+        teamColor1.color = PlayerProfile.Instance.GetTeamColor(0);
+        teamColor2.color = PlayerProfile.Instance.GetTeamColor(1);
 
         score = new Text[2];
         for (int i = 1; i <= 2; i++)

@@ -657,9 +657,7 @@ public class Stick : MonoBehaviour
 	}
 
 	public	bool canRun() {
-		bool enableActive=true;
-		// enableActive is always true, so this also requires the player to be active.
-		return (faint == 0 && standup == 0 && receive == 0 && jump == 0 && pass == 0 && kick == 0 && trip == 0 && slide == 0 && goaljump == 0 && active==enableActive);
+		return (faint == 0 && standup == 0 && receive == 0 && jump == 0 && pass == 0 && kick == 0 && trip == 0 && slide == 0 && goaljump == 0 && active);
 	}
 
 	public void doStand()
