@@ -1136,18 +1136,18 @@ public class Game : Photon.MonoBehaviour {
     }
       
     // first half is ended -> play half time
-    if (period == 1 && end==0 && time >= (HALFX+timeAdd) * 3600) {   
+    if (period == 1 && end==0 && time >= (45+timeAdd) * 3600) {   
       if (timeAdd == 0) {         // random seconds after ending first half
         timeAdd = (int)(period + CCRANDOM_0_1() * 3.99f);
       } else {
         end = 1;
         timer = 0;
         kickoff = goalkick = corner = throwin = foul = penalty = 0;
-        time = (HALFX+timeAdd) * 3600;
+        time = (45+timeAdd) * 3600;
         PlayWhistle(Whistle.KickOff);
       }
     }
-    float[] minutes = new float[] { 0, HALFX, 90, 105, 120 };
+    float[] minutes = new float[] { 0, 45, 90, 105, 120 };
 
     // end of a match part is reached
     if (period >= 2 && period <= 4 && end==0 && time >= (minutes[period]+timeAdd) * 3600) {   
@@ -1364,7 +1364,7 @@ public class Game : Photon.MonoBehaviour {
       Role.Mid, Role.Mid, Role.Mid, 
       Role.Off, Role.Off, Role.Off
     };
-    float[] minutes = new float[] { 0, HALFX, 90, 105, 120 };
+    float[] minutes = new float[] { 0, 45, 90, 105, 120 };
 
     if (period <= 4) time = minutes[period] * 3600;   // in sec.
     period++;
