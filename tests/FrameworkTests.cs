@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The game's framework (issue 3): loading and patch, music and mute, the platform's new-version
+/// The game's framework: loading and patch, music and mute, the platform's new-version
 /// notice, store links, adverts at half time, controllers, achievements, analytics, storage, input.
 /// </summary>
 public class FrameworkTests : IDisposable
