@@ -602,7 +602,7 @@ public class Game : Photon.MonoBehaviour {
       }
     }
     if (life>=1.2f && testBall < 32) {
-      balls[testBall++].shotTo(-45, rnd(-2.2f, 2.2f), 1.8f, false, false);
+      balls[testBall++].shotTo(-HALFX, rnd(-2.2f, 2.2f), 1.8f, false, false);
       life = 0;
     }
   }

@@ -224,9 +224,9 @@ public class Stick : MonoBehaviour
 
 	public void Player()
 	{
-		// Pitch bounds: x within +-53, and a goalkeeper's target within +-44.325.
-		pos3d.x=Mathf.Clamp(pos3d.x,-53,53);
-		runTo.x=Mathf.Clamp(runTo.x,-53,53);
+		// Pitch bounds: x within +-MAXX, and a goalkeeper's target within +-44.325.
+		pos3d.x=Mathf.Clamp(pos3d.x,-Game.MAXX,Game.MAXX);
+		runTo.x=Mathf.Clamp(runTo.x,-Game.MAXX,Game.MAXX);
 		if (role==Game.Role.Goal) {
 			runTo.x=Mathf.Clamp(runTo.x,-44.325f,44.325f);
 		}
@@ -234,8 +234,8 @@ public class Stick : MonoBehaviour
 		// z is clamped only between kickoff and the end of the match, so players may walk off the
 		// side lines before and after.
 		if (game.start!=0 && game.end==0) {
-			pos3d.z=Mathf.Clamp(pos3d.z,-31,31);
-			runTo.z=Mathf.Clamp(runTo.z,-31,31);
+			pos3d.z=Mathf.Clamp(pos3d.z,-Game.MAXZ,Game.MAXZ);
+			runTo.z=Mathf.Clamp(runTo.z,-Game.MAXZ,Game.MAXZ);
 		}
 	}
 
