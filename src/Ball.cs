@@ -30,22 +30,19 @@ public class Ball : MonoBehaviour
         set { transform.position = new Vector3(transform.position.x, transform.position.y, value); }
     }
 
-    /// <summary>
-    /// Named acc, but these read and write the rigidbody velocity directly.
-    /// </summary>
-    public float accX
+    public float velocityX
     {
         get { return rigid.velocity.x; }
         set { rigid.velocity = new Vector3(value, rigid.velocity.y, rigid.velocity.z); }
     }
 
-    public float accY
+    public float velocityY
     {
         get { return rigid.velocity.y; }
         set { rigid.velocity = new Vector3(rigid.velocity.x, value, rigid.velocity.z); }
     }
 
-    public float accZ
+    public float velocityZ
     {
         get { return rigid.velocity.z; }
         set { rigid.velocity = new Vector3(rigid.velocity.x, rigid.velocity.y, value); }
@@ -61,7 +58,7 @@ public class Ball : MonoBehaviour
 
     public bool hitPole;
     public bool bounce;
-    public Vector2 accPrev;
+    public Vector2 velocityPrev;
 
     Rigidbody rigid;
     Color trailTargetColor;
@@ -135,7 +132,7 @@ public class Ball : MonoBehaviour
     /// Every kick routes through here, so flight time, pole and bounce flags and the stick lock
     /// restart with each launch.
     /// </summary>
-    public void setAcceleration(float accX, float accY, float accZ)
+    public void setVelocity(float velocityX, float velocityY, float velocityZ)
     {
         flyTime = 0;
         hitPole = false;
@@ -144,7 +141,7 @@ public class Ball : MonoBehaviour
         // non-zero.
         fixedPos = Vector3.zero;
         rigid.isKinematic = false;
-        rigid.velocity = new Vector3(accX, accY, accZ);
+        rigid.velocity = new Vector3(velocityX, velocityY, velocityZ);
         doPreviews();
     }
 
@@ -158,7 +155,7 @@ public class Ball : MonoBehaviour
         power *= 30;
         dir = new Vector3(xx - transform.position.x, 0, zz - transform.position.z);
         dir.Normalize();
-        setAcceleration(dir.x * power, (header ? 0 : 15) + (overGoal ? 10 : 0), dir.z * power);
+        setVelocity(dir.x * power, (header ? 0 : 15) + (overGoal ? 10 : 0), dir.z * power);
 		Game.PlayRecordableAudioClip (audioClipBallKick, Vector3.zero, powerOriginal);
     }
 
@@ -177,7 +174,7 @@ public class Ball : MonoBehaviour
             lift += 8;
         power = (power*20 + (dirmag*0.9f)) - (lift*0.75f);
         dir.Normalize();
-        setAcceleration(dir.x * power, lift, dir.z * power);
+        setVelocity(dir.x * power, lift, dir.z * power);
         if (playSound)
 		    Game.PlayRecordableAudioClip (audioClipBallKick, Vector3.zero, 0.25f);
     }
@@ -186,7 +183,7 @@ public class Ball : MonoBehaviour
     {
         dir = new Vector3(xx - transform.position.x, 0, zz - transform.position.z);
         dir.Normalize();
-        setAcceleration(dir.x * power * 18, 25 + (power * 3), dir.z * power * 18);
+        setVelocity(dir.x * power * 18, 25 + (power * 3), dir.z * power * 18);
 		Game.PlayRecordableAudioClip (audioClipBallKick, Vector3.zero, 0.25f);
     }
 
@@ -198,7 +195,7 @@ public class Ball : MonoBehaviour
         // Header pass speed is distance*1.05+2, kept between 5 and 35; 20 units away gives 23 with
         // lift 26.
         float pwr = Mathf.Clamp((dist * 1.05f) + 2, 5, 35);
-        setAcceleration(dir.x * pwr, 24 + (dist * 0.1f), dir.z * pwr);
+        setVelocity(dir.x * pwr, 24 + (dist * 0.1f), dir.z * pwr);
 		Game.PlayRecordableAudioClip (audioClipBallKick, Vector3.zero, 0.25f);
     }
 
@@ -237,7 +234,7 @@ public class Ball : MonoBehaviour
                 rigid.isKinematic = false;
             // Extra spin only above speed 15; the factor speed-3 grows with pace.
             if (speed > 15)
-                rigid.AddTorque(accZ * 5 * (speed - 3), 0, -accX * 5 * (speed - 3), ForceMode.VelocityChange);
+                rigid.AddTorque(velocityZ * 5 * (speed - 3), 0, -velocityX * 5 * (speed - 3), ForceMode.VelocityChange);
             // Keeps the ball from sinking below the pitch surface.
             if (transform.position.y < 0)
                 transform.position = new Vector3(transform.position.x, 0, transform.position.z);
@@ -273,7 +270,7 @@ public class Ball : MonoBehaviour
         doPreviews();
         // Stored after the preview so the next step can derive rolling and bounce push from them.
         pos3dPrev = transform.position;
-        accPrev = new Vector2(accX, accZ);
+        velocityPrev = new Vector2(velocityX, velocityZ);
     }
 
     void OnCollisionEnter(Collision other)
@@ -298,8 +295,8 @@ public class Ball : MonoBehaviour
                     grasParticle.transform.rotation = Quaternion.Euler(300, 0, 0);
                     grasParticle.Play();
                     // add some push
-                    accX = accPrev.x * 0.6f;
-                    accZ = accPrev.y * 0.6f;
+                    velocityX = velocityPrev.x * 0.6f;
+                    velocityZ = velocityPrev.y * 0.6f;
                 }
             }
             else if (other.gameObject.name.StartsWith("NetBack"))
@@ -322,12 +319,12 @@ public class Ball : MonoBehaviour
     void doPreviews()
     {
         preview[0] = new Vector3(x, 0, z);
-        float accXS = (accX / PREV_STEPS);
-        float accZS = (accZ / PREV_STEPS);
+        float stepX = (velocityX / PREV_STEPS);
+        float stepZ = (velocityZ / PREV_STEPS);
 
         for (int i = 1; i < PREV_STEPS; i++)
         {
-            preview[i] = preview[i - 1] + new Vector3(accXS, 0, accZS);
+            preview[i] = preview[i - 1] + new Vector3(stepX, 0, stepZ);
         }
     }
 

@@ -973,7 +973,7 @@ public class Game : Photon.MonoBehaviour {
       int inx = penalty == 1 ? 11 : 0; 
       bool ballGrabbed = false;
       if (!ballGrabbed && Mathf.Abs(stick[inx].pos3d.x - ball.x) < 5*0.08f && Mathf.Abs(stick[inx].pos3d.z - ball.z) < 5*0.25f) {
-        if ((ball.x >  0 && ball.accX >  0) || (ball.x < 0 && ball.accX < 0)) ball.accX *= -0.2f;
+        if ((ball.x >  0 && ball.velocityX >  0) || (ball.x < 0 && ball.velocityX < 0)) ball.velocityX *= -0.2f;
         ballGrabbed = true;
 
         // Play sound only once 
@@ -1037,7 +1037,7 @@ public class Game : Photon.MonoBehaviour {
     // check if ball was brought back into the field, then reset the normal bounce velocity
     if (ball.fixedPos != Vector3.zero) {
       if (out_!=0 || goal!=0) { 
-        ball.setAcceleration(ball.dir.x*20, 0, ball.dir.z*20); 
+        ball.setVelocity(ball.dir.x*20, 0, ball.dir.z*20); 
       }
     }
     ball.fixedPos = Vector3.zero;      // if there is no stick holing it, it stays free again
@@ -2082,7 +2082,7 @@ public class Game : Photon.MonoBehaviour {
           float directionSign = ball.x < 0 ? -1 : 1;
           if (isShoot) {
             ball.shotTo(HALFX * directionSign, goalPos, dist, false, false);          
-            if (go) ball.accY *= 1.75f;
+            if (go) ball.velocityY *= 1.75f;
             stick[hasBall].doKick(false);
           } else {
             ball.passTo(HALFX * directionSign, goalPos, dist, false);
@@ -2892,7 +2892,7 @@ public class Game : Photon.MonoBehaviour {
           // stick and ball height similar -> do catch & hold it with "ball saver" chance (GOALIE higher value)
           if (ball.speed < 35 || CCRANDOM_0_1() < pref_goalie[team] * 0.4f) {
             if (ball.y<3) {
-              ball.accX = 0; ball.accY = 0; ball.accZ = 0;
+              ball.velocityX = 0; ball.velocityY = 0; ball.velocityZ = 0;
               getBall = -1;
               hasBall = who;
               hadBall = who;
@@ -2911,24 +2911,24 @@ public class Game : Photon.MonoBehaviour {
           
             if (isWake) {      // push deflections manhatten
               if (CCRANDOM_0_1() < 0.75f) {  // push near a corner
-                ball.accX *= -0.3f + randX;                  
-                if (ball.z < 0) ball.accZ = -Mathf.Abs(ball.accX) - randZ;   
-                else            ball.accZ =  Mathf.Abs(ball.accX) + randZ;                 
-                ball.accY *= 1.2f + rnd(-0.2f, 0.2f);             //  and higher
+                ball.velocityX *= -0.3f + randX;                  
+                if (ball.z < 0) ball.velocityZ = -Mathf.Abs(ball.velocityX) - randZ;   
+                else            ball.velocityZ =  Mathf.Abs(ball.velocityX) + randZ;                 
+                ball.velocityY *= 1.2f + rnd(-0.2f, 0.2f);             //  and higher
               } else {                       // push diagonal
-                ball.accX *= 0.3f; ball.accZ *= 0.3f;
-                ball.accY = HALFZ;                             // and high
+                ball.velocityX *= 0.3f; ball.velocityZ *= 0.3f;
+                ball.velocityY = HALFZ;                             // and high
               }
             } else {          // inverted push deflection gets oposite of intention
               bool isWorse = CCRANDOM_0_1() < pref_goalie[team] - 0.1f; // the higher the less flaw he'll do 
               if (isWorse) {  // push near a corner on the wrong side
-                ball.accX *= 0.1f + randX;
-                ball.accZ *= 1.2f - randZ;
+                ball.velocityX *= 0.1f + randX;
+                ball.velocityZ *= 1.2f - randZ;
               } else {      // almost stop the ball
-                ball.accX *= BALLD + randX;
-                ball.accZ *= BALLD + randZ;      // the higher the more he corrects the ball
+                ball.velocityX *= BALLD + randX;
+                ball.velocityZ *= BALLD + randZ;      // the higher the more he corrects the ball
               }
-              ball.accY *= 1.2f + rnd(-0.2f, 0.2f);
+              ball.velocityY *= 1.2f + rnd(-0.2f, 0.2f);
             }            
             lastTouch = who;
             getBall = -1;
@@ -2970,11 +2970,11 @@ public class Game : Photon.MonoBehaviour {
         if (distToBall(getBall) < 1 && ball.y<4.5f && stick[getBall].receive  > 0) {
           
           if (stick[getBall].jump > 0) {
-            ball.accX = 0; ball.accY = 0; ball.accZ = 0;
+            ball.velocityX = 0; ball.velocityY = 0; ball.velocityZ = 0;
           } else {
-            ball.accX *= -0.1f; 
-            ball.accY = 0; 
-            ball.accZ *= -0.1f;
+            ball.velocityX *= -0.1f; 
+            ball.velocityY = 0; 
+            ball.velocityZ *= -0.1f;
           }
           if (stick[getBall].role != Role.Goal) {
             stat_passok[(int)stick[getBall].team]++;
@@ -3085,7 +3085,7 @@ public class Game : Photon.MonoBehaviour {
           }
           
           // absorb force while receiving
-          ball.accY = ball.accZ = ball.accX = 0;
+          ball.velocityY = ball.velocityZ = ball.velocityX = 0;
 
           // move ball back in the field (limited to stupid overshot or bad corner shots)
           if (ball.x >= HALFX) ball.x = HALFX-1;
@@ -3126,7 +3126,7 @@ public class Game : Photon.MonoBehaviour {
           
           // out of slide, high speed
           float angle = CCRANDOM_MINUS1_1()/10;
-          ball.accX *= -0.2f+angle; ball.accZ *=  0.2f; ball.accY *=  1.2f;
+          ball.velocityX *= -0.2f+angle; ball.velocityZ *=  0.2f; ball.velocityY *=  1.2f;
 
           lastTouch = who;
           

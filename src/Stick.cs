@@ -713,10 +713,10 @@ public class Stick : MonoBehaviour
 			Game.PlayRecordableAudioClip (audioClipPaingirl, Vector3.zero, 1.0f);
 		}
 		// The tumble heads along the ball's motion, 10 ticks ahead, while facing back along it.
-		runTo.Set (ball.x+ball.accX*10,0,ball.z+ball.accZ*10);
+		runTo.Set (ball.x+ball.velocityX*10,0,ball.z+ball.velocityZ*10);
 		runDir.Set (runTo.x - pos3d.x, runTo.z - pos3d.z);
 		runDir.Normalize();
-		Vector3 lookAt = new Vector3 (ball.x-ball.accX*10,0,ball.z-ball.accZ*10);
+		Vector3 lookAt = new Vector3 (ball.x-ball.velocityX*10,0,ball.z-ball.velocityZ*10);
 		SetRot3d(lookAt);
 		rot3dnow=rot3d;
 		curSpeed=speed*0.33f;	
