@@ -150,14 +150,13 @@ public class Hud : MonoBehaviour
             score[i - 1].text = game.stat_score[i].ToString();
         }
 
-        // Game.time is shown as hours and minutes, the larger units standing in for match minutes
-        // and seconds.
-        int hours = (int)Game.time / 3600;
-        int mins = ((int)Game.time % 3600) / 60;
+        // Game.time counts 3600 to a match minute.
+        int minutes = (int)Game.time / 3600;
+        int seconds = ((int)Game.time % 3600) / 60;
         if (game.timeAdd == 0)
-            time.text = string.Format("{0}:{1:00}", hours, mins);
+            time.text = string.Format("{0}:{1:00}", minutes, seconds);
         else
-            time.text = string.Format("{0}:{1:00} +{2}", hours, mins, game.timeAdd);
+            time.text = string.Format("{0}:{1:00} +{2}", minutes, seconds, game.timeAdd);
 
         // update buttons based on strategy
         if (!PlayerProfile.Instance.demo)
