@@ -377,7 +377,7 @@ public class Hud : MonoBehaviour
         dialog.labelButtonLeft.text = "确定";
         dialog.labelHeader.text = _title;
         dialog.labelTitle.text = _info;
-        dialog.onLeftButton = new Dialog.onLeftButtonDelegate(OnOK);
+        dialog.onLeftButton = OnOK;
         menuManager.PushMenu(dialog);
         Game.SetPause(true);
 
