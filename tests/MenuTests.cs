@@ -172,13 +172,13 @@ public class MenuTests
         Game game = StartGame("League");
         MenuManager manager = Manager();
         MenuPause pause = (MenuPause)Harness.Find<Hud>("Hud").menuPause;
-        Game.time = (Game.HALFX - 0.1f) * 3600;
+        Game.time = (45 - 0.1f) * 3600;
         Assert.True(Host.RunUntil(() => game.period == 2, 3000));
         Host.RunFrame();
         Assert.Same(pause, manager.CurrentMenu);  // the half-time interstitial's pause menu
         Assert.True(Game.IsPause());
         Harness.Press("ButtonResume");
-        Game.time = (2 * Game.HALFX - 0.1f) * 3600;
+        Game.time = (90 - 0.1f) * 3600;
         Assert.True(Host.RunUntil(() => manager.CurrentMenu == pause, 6000));
 
         Assert.False(Game.IsPause());
